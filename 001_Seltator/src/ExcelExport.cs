@@ -153,7 +153,7 @@ namespace Seltator
                         row.GetCell(index++).SetCellValue(info.Material);
                         row.GetCell(index++).SetCellValue(info.Quantity);
                         row.GetCell(index++).SetCellValue(info.Unit);
-                        if (thicknessUnits.Equals(UnitTypes.MM))
+                        if (!thicknessUnits.Equals(UnitTypes.In))
                         {
                             row.GetCell(index++).SetCellValue(info.Thickness);
                             row.GetCell(index++).SetCellValue(info.ThicknessIn);

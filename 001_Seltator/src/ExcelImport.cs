@@ -18,6 +18,7 @@ namespace Seltator {
             // read.
             using(MemoryStream ms = new MemoryStream()) {
                 stream.CopyTo(ms);
+                ms.Position = 0;
                 HSSFWorkbook hssfwb = new HSSFWorkbook(ms);
 
                 ISheet sheet = hssfwb.GetSheetAt(0);
@@ -117,6 +118,7 @@ namespace Seltator {
 
             using (MemoryStream ms = new MemoryStream()) {
                 stream.CopyTo(ms);
+                ms.Position = 0;
                 XSSFWorkbook hssfwb = null;
                 try {
                     hssfwb = new XSSFWorkbook(ms);
@@ -213,6 +215,7 @@ namespace Seltator {
 
             using(MemoryStream ms = new MemoryStream()) {
                 stream.CopyTo(ms);
+                ms.Position = 0;
                 IWorkbook wb = new HSSFWorkbook(ms);
 
                 using (FileStream fileData = new FileStream(filePath, FileMode.Create, FileAccess.Write)) {

@@ -597,7 +597,7 @@ namespace Seltator
 
             Http.CallFileUpload(filePath, true, pluginversion, false);
 
-            filePath = Environment.ExpandEnvironmentVariables("%Appdata%") + "\\SeltaDex\\LCA" + revitversion + "\\" + fileName + ".xlsx";
+            filePath = Environment.ExpandEnvironmentVariables("%Appdata%") + "\\SeltaDex\\LCA" + revitversion + "\\" + fileName;
             //Fetch filename from path
             fileName = Path.GetFileName(filePath);
             //Check if file-stream is valid before calling ExcelImport
