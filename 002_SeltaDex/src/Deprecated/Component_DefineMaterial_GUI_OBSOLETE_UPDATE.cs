@@ -169,6 +169,7 @@ namespace SeltaDex.Deprecated
             if (obj != null)
             {
                 material.GeometryBaseOLD = obj;
+                material.GeometryBase = obj.ScriptVariable() as GeometryBase;
                 
                 //Calculate Quantity
                 if (DA.GetData(3, ref Area))

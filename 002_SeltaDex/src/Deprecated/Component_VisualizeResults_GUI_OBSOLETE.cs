@@ -612,10 +612,9 @@ namespace SeltaDex.Deprecated
                     }
 
                     _component_ids.Add(lca.Id);
-                    // GeometryBaseOLD is what gets drawn and baked, although the null check above
-                    // tests GeometryBase.
-                    _component_geometry.Add(lca.GeometryBaseOLD);
-                    System.Diagnostics.Debug.WriteLine($"DEBUG: geometry = {lca.GeometryBaseOLD.TypeName}");
+                    // The geometry tested above is what gets drawn and baked, wrapped as goo.
+                    _component_geometry.Add(GH_Convert.ToGeometricGoo(lca.GeometryBase));
+                    System.Diagnostics.Debug.WriteLine($"DEBUG: geometry = {lca.GeometryBase.ObjectType}");
 
                     _component_classes.Add(lca.Class);
                     // A null comment shows as "-", so the tag text is never null.

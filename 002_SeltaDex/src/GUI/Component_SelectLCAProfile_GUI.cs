@@ -200,6 +200,7 @@ namespace SeltaDex.GUI
             // Set on load so that the first solve restores the saved filter and profile selections
             // instead of applying defaults.
             this.flag = true;
+            _systems_assemblies = _checkSystemsAndAssemblies.Active;
             base.OnComponentLoaded();
         }
 

@@ -138,6 +138,11 @@ namespace SeltaDex.GUI
 
         protected override void OnComponentLoaded()
         {
+            // The widgets were read from a saved definition without raising their events.
+            _lowBoundScale = _slider_lowBound.Value;
+            _highBoundScale = _slider_highBound.Value;
+            _activeClassFilter = _dropDown_class.LastValidText;
+            _activeMaterialFilter = _dropDown_material.LastValidText;
         }
 
         // create the main evaluation unit
@@ -683,16 +688,16 @@ namespace SeltaDex.GUI
                     if (_component_resultAbsolute.Count > 0)
                         UpdateResults();
 
-                    // Order matters here: filters set draw activity before colours read it,
-                    // colours need the bounds from UpdateResults, the filtered output is built
-                    // from draw activity, and the dropdowns are rebuilt last from the fresh class
-                    // and name lists.
+                    // Order matters here: the dropdowns are rebuilt first from the fresh class
+                    // and name lists (so a selection read from a saved definition is found),
+                    // filters set draw activity before colours read it, colours need the bounds
+                    // from UpdateResults, and the filtered output is built from draw activity.
+                    UpdateDropDownClass();
+                    UpdateDropDownMaterial();
                     UpdateTags();
                     UpdateFilters();
                     UpdateDisplayColors();
                     UpdateComponents();
-                    UpdateDropDownClass();
-                    UpdateDropDownMaterial();
 
                     DA.SetDataList(0, _lca_components_filtered);
                 }

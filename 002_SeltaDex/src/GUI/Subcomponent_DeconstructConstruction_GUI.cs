@@ -1,6 +1,7 @@
 using System.Linq;
 
 using SeltaDex.UIWidgets;
+using SeltaDex.LCA;
 using SeltaDex.Properties;
 
 using Grasshopper.Kernel;
@@ -68,6 +69,35 @@ namespace SeltaDex.GUI
             unit.RegisterOutputParam(new Param_Integer(), "Intensity Quintile", "Int Quint", "Intensity Quintile for LCA Construction.", GH_ParamAccess.item);
             unit.RegisterOutputParam(new Param_Integer(), "Absolute Share Quintile", "Abs Quint", "Absolute Share Quintile for LCA Construction.", GH_ParamAccess.item);
             unit.RegisterOutputParam(new Param_String(), "Warnings", "Warnings", "Warnings from LCA Calculation.", GH_ParamAccess.item);
+        }
+
+        public override void SolveInstance(IGH_DataAccess DA, out string msg, out GH_RuntimeMessageLevel level)
+        {
+            msg = "";
+            level = GH_RuntimeMessageLevel.Warning;
+
+            GH_SeltaDex input = new GH_SeltaDex();
+            DA.GetData(0, ref input);
+            Construction construction = input.Value as Construction;
+            if (construction == null)
+            {
+                msg = "Provide valid Construction. ";
+                return;
+            }
+
+            DA.SetDataList(0, construction.Elements);
+            DA.SetData(1, construction.GeometryBase);
+            DA.SetData(2, construction.ComponentQuantity);
+            DA.SetData(3, construction.ComponentUnits);
+            DA.SetData(4, construction.Class);
+            DA.SetData(5, construction.Comment);
+            DA.SetData(6, construction.Status);
+            DA.SetData(7, construction.ResultAbsolute);
+            DA.SetData(8, construction.ResultByVolume);
+            DA.SetData(9, construction.ResultShare);
+            DA.SetData(10, (int)construction.IntensityQuintile);
+            DA.SetData(11, (int)construction.AbsoluteShareQuintile);
+            DA.SetData(12, construction.Warnings);
         }
     }
 }

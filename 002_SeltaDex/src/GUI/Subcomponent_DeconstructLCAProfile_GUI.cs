@@ -64,5 +64,28 @@ namespace SeltaDex.GUI
             unit.RegisterOutputParam(new Param_String(), "Material", "Material", "material subtype related to profile.", GH_ParamAccess.item);
             unit.RegisterOutputParam(new Param_String(), "Type", "Type", "material type related to profile.", GH_ParamAccess.item);
         }
+
+        public override void SolveInstance(IGH_DataAccess DA, out string msg, out GH_RuntimeMessageLevel level)
+        {
+            msg = "";
+            level = GH_RuntimeMessageLevel.Warning;
+
+            GH_SeltaDex input = new GH_SeltaDex();
+            DA.GetData(0, ref input);
+            LCAProfile profile = input.Value as LCAProfile;
+            if (profile == null)
+            {
+                msg = "Provide valid LCA Profile. ";
+                return;
+            }
+
+            DA.SetData(0, profile.FullName);
+            DA.SetDataList(1, profile.AllowedUnits);
+            DA.SetData(2, profile.EPD_Program);
+            DA.SetDataList(3, profile.Data);
+            DA.SetData(4, profile.Country);
+            DA.SetData(5, profile.SubType);
+            DA.SetData(6, profile.Type);
+        }
     }
 }
