@@ -1,53 +1,30 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Grasshopper;
 using Grasshopper.GUI.Canvas;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
 using Rhino.Geometry;
 using Seltator;
-using Seltator.Properties;
 using SeltaDex.LCA;
 using SeltaDex.Utilities;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace SeltaDex.Workflow.Tests
 {
     /// <summary>
-    /// Each test gets its own Appdata folder, the LCA service replacement on a free port with the
-    /// settings pointed at it, no saved login, a fresh Server.API (its memory cache lives as long as
-    /// the object) and an open canvas. Server's and ResourceCollection's static constructors run once
-    /// a process: the database they load is the same for every test, the paths and the user they
-    /// capture are set again here.
+    /// On top of the service, Appdata and settings of Seltator's ServiceTest, each test gets a fresh
+    /// Server.API (its memory cache lives as long as the object) and an open canvas. Server's and
+    /// ResourceCollection's static constructors run once a process: the database they load is the
+    /// same for every test, the paths and the user they capture are set again here.
     /// </summary>
-    public abstract class WorkflowTest : IDisposable
+    public abstract class WorkflowTest : Seltator.Tests.ServiceTest
     {
         protected static readonly GH_Path P0 = new GH_Path(0);
-        protected readonly string Appdata = Path.Combine(Path.GetTempPath(), "seltadex-workflow-" + Guid.NewGuid().ToString("N"));
-        protected readonly string Store;
-        protected readonly LcaServer.Service Service;
 
         protected WorkflowTest()
         {
-            Directory.CreateDirectory(Appdata);
-            Environment.SetEnvironmentVariable("Appdata", Appdata);
-            Store = Path.Combine(Appdata, "store");
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Service = new LcaServer.Service(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), Store,
-                new Dictionary<string, string> { { "anna", "secret" } });
-            Service.Start();
-            Settings.Default["ServiceUrl"] = Service.BaseUrl;
-            Settings.Default.key = "";
-            Settings.Default.expired = DateTime.MinValue;
             Instances.ActiveCanvas = Instances.ActiveCanvas ?? new GH_Canvas();
             ResourceCollection.GetResourceFile();
             Server.ActiveUser = null;
@@ -79,12 +56,6 @@ namespace SeltaDex.Workflow.Tests
         protected static List<T> Output<T>(IGH_Component component, int output = 0)
         {
             return component.Params.Output[output].VolatileData.AllData(true).Select(g => (T)g.ScriptVariable()).ToList();
-        }
-
-        public void Dispose()
-        {
-            Service.Dispose();
-            Directory.Delete(Appdata, true);
         }
     }
 }
