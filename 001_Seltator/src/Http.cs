@@ -49,8 +49,7 @@ namespace Seltator
 
         /// <summary>
         /// Uploads the sheet with the saved login key. Returns the path the service stored it
-        /// under, or the import page address when openImportPage is set; throws when the service
-        /// refuses it.
+        /// under; throws when the service refuses it.
         /// </summary>
         public static string CallFileUpload(string filePath, bool calculate, string pluginVersion, bool openImportPage)
         {
@@ -67,8 +66,6 @@ namespace Seltator
             RestResponse response = Execute(request);
             if (response.StatusCode != HttpStatusCode.OK)
                 throw new WebException("Upload of " + fileName + " failed: " + (int)response.StatusCode + " " + response.ErrorMessage);
-            if (openImportPage)
-                return OpenImportPage(response.Content, fileName, "", pluginVersion);
             return response.Content;
         }
 

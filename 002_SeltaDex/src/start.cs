@@ -215,9 +215,10 @@ namespace SeltaDex
                 if (cat == "BREP")
                 {
                     var brep = (Tekla.Structures.Model.Brep)part;
-                    // BREP replaces the converted net volume with the raw VOLUME property, which
-                    // is not divided by 10^9.
+                    // BREP replaces the net volume with the VOLUME property, converted from mm³ to
+                    // m³ like the others.
                     brep.GetReportProperty("VOLUME", ref volume);
+                    volume = volume / 1000000000;
                 }
                 if (cat == "SINGLEREBAR" || cat == "CIRCLEREBAR")
                 {

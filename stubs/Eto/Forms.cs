@@ -68,12 +68,10 @@ namespace Eto.Forms
     public partial class TableCell
     {
         public Control Control { get; set; }
-        public bool ScaleWidth { get; set; }
 
         public TableCell(Control control, bool scaleWidth = false)
         {
             Control = control;
-            ScaleWidth = scaleWidth;
         }
 
         public static implicit operator TableCell(Control control) => new TableCell(control);

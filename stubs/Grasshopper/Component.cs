@@ -54,14 +54,6 @@ namespace Grasshopper.Kernel
         protected abstract void RegisterOutputParams(GH_OutputParamManager pManager);
         protected abstract void SolveInstance(IGH_DataAccess DA);
 
-        protected virtual void BeforeSolveInstance()
-        {
-        }
-
-        protected virtual void AfterSolveInstance()
-        {
-        }
-
         /// <summary>Collects the data of every input parameter.</summary>
         public override void CollectData()
         {
@@ -94,13 +86,11 @@ namespace Grasshopper.Kernel
                     return;
                 }
                 var access = new GH_DataAccess(this);
-                BeforeSolveInstance();
                 for (int i = 0; i < access.Iterations; i++)
                 {
                     access.Iteration = i;
                     SolveInstance(access);
                 }
-                AfterSolveInstance();
             }
             catch (Exception ex)
             {

@@ -33,19 +33,15 @@ namespace GH_IO.Serialization
     public partial interface GH_IReader
     {
         string Name { get; }
-        int ItemCount { get; }
         bool ItemExists(string itemName);
         string GetString(string itemName);
         bool TryGetString(string itemName, ref string value);
         int GetInt32(string itemName);
         bool TryGetInt32(string itemName, ref int value);
-        double GetDouble(string itemName);
         bool TryGetDouble(string itemName, ref double value);
-        bool GetBoolean(string itemName);
         bool TryGetBoolean(string itemName, ref bool value);
         Guid GetGuid(string itemName);
         Guid GetGuid(string itemName, int itemIndex);
-        bool ChunkExists(string chunkName);
         GH_IReader FindChunk(string chunkName);
         GH_IReader FindChunk(string chunkName, int chunkIndex);
     }
@@ -64,8 +60,6 @@ namespace GH_IO.Serialization
         }
 
         public string Name { get; }
-        public int ItemCount => _items.Count;
-        public int ChunkCount => _chunks.Count;
 
         static string Key(string name, int? index) => index.HasValue ? name + "[" + index.Value + "]" : name;
 
@@ -109,8 +103,6 @@ namespace GH_IO.Serialization
 
         public string GetString(string itemName) => Get(itemName, null);
         public int GetInt32(string itemName) => int.Parse(Get(itemName, null), CultureInfo.InvariantCulture);
-        public double GetDouble(string itemName) => double.Parse(Get(itemName, null), CultureInfo.InvariantCulture);
-        public bool GetBoolean(string itemName) => bool.Parse(Get(itemName, null));
         public Guid GetGuid(string itemName) => Guid.Parse(Get(itemName, null));
         public Guid GetGuid(string itemName, int itemIndex) => Guid.Parse(Get(itemName, itemIndex));
 
@@ -135,7 +127,6 @@ namespace GH_IO.Serialization
             }
         }
 
-        public bool ChunkExists(string chunkName) => _chunks.ContainsKey(Key(chunkName, null));
         public GH_IReader FindChunk(string chunkName) => _chunks.TryGetValue(Key(chunkName, null), out GH_Chunk c) ? c : null;
         public GH_IReader FindChunk(string chunkName, int chunkIndex) => _chunks.TryGetValue(Key(chunkName, chunkIndex), out GH_Chunk c) ? c : null;
 
@@ -172,9 +163,6 @@ namespace GH_IO.Serialization
     public partial class GH_Archive
     {
         GH_Chunk _root = new GH_Chunk("Archive");
-
-        public GH_IWriter CreateTopLevelNode(string name) => _root.CreateChunk(name);
-        public GH_IReader GetRootNode => _root;
 
         public bool AppendObject(GH_ISerializable obj, string name) => obj.Write(_root.CreateChunk(name));
 

@@ -247,7 +247,6 @@ namespace Grasshopper.Kernel
         }
 
         public GH_Structure<T> PersistentData { get; } = new GH_Structure<T>();
-        public int PersistentDataCount => PersistentData.DataCount;
 
         /// <summary>Replaces the persistent data with these values (branch {0}) and drops the volatile data.</summary>
         public void SetPersistentData(params object[] values)

@@ -91,7 +91,7 @@ namespace LcaServer
                 IRow headerRow = sheet.GetRow(0);
                 int width = headerRow == null ? 0 : Math.Max(0, (int)headerRow.LastCellNum);
                 header = Enumerable.Range(0, width).Select(c => Text(headerRow.GetCell(c)).Trim().ToUpperInvariant()).ToArray();
-                int classCol = Array.IndexOf(header, "CLASS"), materialCol = Array.IndexOf(header, "MATERIAL");
+                int classCol = Array.IndexOf(header, "CLASS"), materialCol = MaterialColumn(header);
                 for (int r = 1; r <= sheet.LastRowNum; r++)
                 {
                     IRow row = sheet.GetRow(r);
@@ -196,9 +196,13 @@ namespace LcaServer
             return byClass.ToString();
         }
 
+        /// <summary>MATERIAL, or IFCMATERIAL (the Tekla exporter's name) where a sheet has no MATERIAL.</summary>
+        private static int MaterialColumn(string[] header) =>
+            Array.IndexOf(header, header.Contains("MATERIAL") ? "MATERIAL" : "IFCMATERIAL");
+
         private static string Column(string[] header, string[] row, string name)
         {
-            int index = Array.IndexOf(header, name);
+            int index = name == "MATERIAL" ? MaterialColumn(header) : Array.IndexOf(header, name);
             return index < 0 ? "" : row[index];
         }
 

@@ -113,8 +113,6 @@ namespace LcaServer
             {
                 string stored = Stored(Path.GetFileName(query["importFilePath"] ?? ""));
                 if (stored == null || stored != query["importFilePath"])
-                    stored = Stored(query["filename"]);
-                if (stored == null)
                     Answer(response, 404, "text/plain", "Unknown import");
                 else
                     Answer(response, 200, "text/html", calculator.ImportPage(stored));

@@ -170,7 +170,6 @@ namespace Rhino.Geometry
             }
         }
 
-        public int FaceCount => _faces.Count;
         public bool IsSolid => IsClosedSurface();
 
         internal override IEnumerable<Point3d[]> FaceLoops() => _faces;

@@ -71,7 +71,6 @@ namespace Rhino.Geometry
 
         public static Vector3d XAxis => new Vector3d(1, 0, 0);
         public static Vector3d YAxis => new Vector3d(0, 1, 0);
-        public static Vector3d ZAxis => new Vector3d(0, 0, 1);
 
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
 
@@ -92,14 +91,12 @@ namespace Rhino.Geometry
         public Point3d Origin { get; set; }
         public Vector3d XAxis { get; set; }
         public Vector3d YAxis { get; set; }
-        public Vector3d ZAxis { get; set; }
 
         public Plane(Point3d origin, Vector3d xDirection, Vector3d yDirection)
         {
             Origin = origin;
             XAxis = xDirection;
             YAxis = yDirection;
-            ZAxis = Vector3d.CrossProduct(xDirection, yDirection);
         }
 
         public static Plane WorldXY => new Plane(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis);

@@ -69,7 +69,7 @@ namespace SeltaDex.Tekla.Tests
 
         [Theory]
         [InlineData("REBARGROUP", "10", 30, ",\"LENGTH\":1500", 0.0035343, "M3")]
-        [InlineData("CIRCLEREBAR", "12", 0, ",\"LENGTH\":2000", 0.0002262, "M3")]
+        [InlineData("BREP", "", 0, ",\"VOLUME_NET\":2300000000,\"VOLUME\":2400000000", 2.4, "M3")]
         [InlineData("REBARMESH", "", 0, ",\"WEIGHT\":68.3,\"VOLUME_NET\":8700000", 68.3, "KG")]
         [InlineData("SURFACE_TREATMENT", "", 0, ",\"AREA\":24000000", 24, "M2")]
         public void Quantity_FollowsTheObjectKind(string type, string size, int bars, string report, double quantity, string unit)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using GH_IO.Serialization;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
@@ -54,6 +55,24 @@ namespace SeltaDex.Tests
             select.FindWidget<MenuCheckBox>("checkbox_systems_assemblies").Toggle();
             Assert.Equal("Timber frame external wall assembly", Name(select));
             Assert.Single(select.FindWidget<MenuDropDown>("LCA Profile").Items);
+        }
+
+        [Fact]
+        public void SelectLcaProfileKeepsTheFilteredListsFirstProfileThroughSolvesAndSaving()
+        {
+            var select = Solve(new Component_SelectLCAProfile_GUI(), (object)null);
+            select.FindWidget<MenuDropDown>("LCA Profile").Pick(3);
+            Assert.Equal("Mineral wool insulation", Name(select));
+
+            select.FindWidget<MenuDropDown>("Country").Pick(2);
+            Solve(select, (object)null);
+            Assert.Equal("Ready-mix concrete C30/37", Name(select));
+
+            var archive = new GH_Archive();
+            archive.AppendObject(select, "Select");
+            var reopened = new Component_SelectLCAProfile_GUI();
+            archive.ExtractObject(reopened, "Select");
+            Assert.Equal("Ready-mix concrete C30/37", Name(Solve(reopened, (object)null)));
         }
 
         [Fact]

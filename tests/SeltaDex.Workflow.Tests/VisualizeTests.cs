@@ -94,5 +94,40 @@ namespace SeltaDex.Workflow.Tests
             Assert.Equal(new[] { 450.0 }, Output<Construction>(_visualize).Select(c => c.ResultAbsolute));
             Assert.Single(Shaded());
         }
+
+        /// <summary>The preview's draw calls, the colours of a bake and the output: unfiltered, by class SLAB, by timber.</summary>
+        List<string> Shown()
+        {
+            MenuDropDown classes = _visualize.FindWidget<MenuDropDown>("Class"), materials = _visualize.FindWidget<MenuDropDown>("Material");
+            var shown = new List<string>();
+            foreach (Action filter in new Action[] { () => { }, () => classes.Pick(1), () => { classes.Pick(0); materials.Pick(materials.Items.FindIndex(i => i.name == "Cross-laminated timber panel")); } })
+            {
+                filter();
+                var ids = new List<Guid>();
+                _visualize.BakeGeometry(RhinoDoc.ActiveDoc, ids);
+                shown.Add(string.Join(";", Preview().Select(d => d.Method + d.Color.ToArgb() + d.Text)) + "|" + string.Join(";", ids.Select(id => RhinoDoc.ActiveDoc.Objects.FindId(id).Attributes.ObjectColor.ToArgb()))
+                    + "|" + string.Join(";", Output<Construction>(_visualize).Select(c => c.Id)));
+            }
+            materials.Pick(0);
+            return shown;
+        }
+
+        [Fact]
+        public void A_construction_without_geometry_leaves_the_others_drawn_tagged_filtered_and_baked_as_without_it()
+        {
+            _visualize.FindWidget<MenuRadioButtonGroup>("radiogrp_tags").Pick(2);
+            _visualize.FindWidget<MenuRadioButtonGroup>("radiogrp_color").Pick(2);
+            List<string> alone = Shown();
+
+            Construction steel = Con("res-steel-s355", "kg", 750, "FINISH");
+            steel.ResultAbsolute = 300;
+            var inputs = new List<object> { steel };
+            inputs.AddRange(_visualize.Params.Input[0].VolatileData.AllData(true));
+            _visualize.Params.Input[0].ClearData();
+            _visualize.Params.Input[0].AddVolatileDataList(P0, inputs);
+            _visualize.ComputeData();
+
+            Assert.Equal(alone, Shown());
+        }
     }
 }

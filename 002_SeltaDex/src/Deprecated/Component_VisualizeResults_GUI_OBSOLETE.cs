@@ -603,11 +603,11 @@ namespace SeltaDex.Deprecated
                 for (int j = 0; j < _lca_components.Count; j++)
                 {
                     Construction lca = _lca_components[j];
-                    // Constructions without geometry get only a false draw flag. They are left out
-                    // of every other list and dictionary.
+                    // Constructions without geometry are left out of every list and dictionary,
+                    // and out of _lca_components after this loop, so index j is the same part in
+                    // all of them.
                     if (lca.GeometryBase == null)
                     {
-                        _component_drawActivity.Add(false);
                         continue;
                     }
 
@@ -660,6 +660,7 @@ namespace SeltaDex.Deprecated
                     _element_SubTypes.Add(lca.Id, subTypes);
                     _element_areas.Add(lca.Id, areas);
                 }
+                _lca_components.RemoveAll(x => x.GeometryBase == null);
 
                 // Min and Max in UpdateResults throw on an empty list, so this guard is required.
                 if (_component_resultAbsolute.Count > 0)

@@ -613,9 +613,9 @@ namespace SeltaDex.GUI
                         var component = _lca_components[i];
                         if (component.GeometryBase == null)
                         {
-                            // Parts without geometry get only a draw-activity entry and are left
-                            // out of every other per-part list.
-                            _component_drawActivity.Add(false);
+                            // Parts without geometry are left out of every per-part list, and out
+                            // of _lca_components after this loop, so index i is the same part in
+                            // all of them.
                             continue;
                         }
 
@@ -677,6 +677,7 @@ namespace SeltaDex.GUI
                         _element_SubTypes.Add(component.Id, elementSubTypes);
                         _element_areas.Add(component.Id, elementAreas);
                     }
+                    _lca_components.RemoveAll(x => x.GeometryBase == null);
 
                     // Each construction gets its class's summed total, which is used by the
                     // by-class colour scheme.

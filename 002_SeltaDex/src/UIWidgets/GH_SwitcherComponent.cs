@@ -59,11 +59,6 @@ namespace SeltaDex.UIWidgets
             get { return _activeUnit; }
         }
 
-        public List<EvaluationUnit> Units
-        {
-            get { return _units.Units; }
-        }
-
         /// <summary>
         /// Menus drawn below the component: the unit switch (if any), then the active unit's.
         /// </summary>

@@ -9,9 +9,10 @@ namespace SeltaDex.UIWidgets
 {
     /// <summary>
     /// A drop-down list. <see cref="Value"/> is the index of the selected item; the name and id of
-    /// the last item really selected stay in <see cref="LastValidText"/> and
+    /// the last item selected or used stay in <see cref="LastValidText"/> and
     /// <see cref="LastValidId"/>, also after <see cref="Clear"/>, so a rebuilt list can select it
-    /// again.
+    /// again. A rebuilt list whose Value is read before it is set shows and uses its first item,
+    /// which then becomes the last valid one.
     /// </summary>
     public class MenuDropDown : MenuWidget
     {
@@ -26,6 +27,7 @@ namespace SeltaDex.UIWidgets
         }
 
         int _value;
+        bool _rebuilt;
 
         /// <param name="text">Shown while the list is empty.</param>
         public MenuDropDown(int index, string id, string text)
@@ -49,7 +51,14 @@ namespace SeltaDex.UIWidgets
         /// </summary>
         public int Value
         {
-            get { return _value; }
+            get
+            {
+                if (_rebuilt)
+                {
+                    Value = _value;
+                }
+                return _value;
+            }
             set
             {
                 _value = (value < 0 || value >= Items.Count) ? 0 : value;
@@ -57,6 +66,7 @@ namespace SeltaDex.UIWidgets
                 {
                     LastValidText = Items[_value].name;
                     LastValidId = Items[_value].id;
+                    _rebuilt = false;
                 }
             }
         }
@@ -73,6 +83,7 @@ namespace SeltaDex.UIWidgets
         {
             Items.Clear();
             _value = 0;
+            _rebuilt = true;
         }
 
         /// <summary>
