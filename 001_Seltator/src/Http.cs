@@ -91,11 +91,6 @@ namespace Seltator
         public static string startHttpTask(string filePath, string fileName, string version, string pluginVersion)
         {
             string storedPath = CallFileUpload(filePath, false, pluginVersion, false);
-            return OpenImportPage(storedPath, fileName, version, pluginVersion);
-        }
-
-        static string OpenImportPage(string storedPath, string fileName, string version, string pluginVersion)
-        {
             string url = Settings.Default.ServiceUrl + "import?importFilePath=" + Uri.EscapeDataString(storedPath)
                 + "&filename=" + Uri.EscapeDataString(fileName)
                 + "&version=" + Uri.EscapeDataString(version ?? "")
