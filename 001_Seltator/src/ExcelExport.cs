@@ -40,8 +40,6 @@ namespace Seltator
                 var addAnnualMaintenanceCostColumn = false;
                 var addServiceLifeColumn = materialList.Any(m => m.ServiceLife != null);
 
-                if(addWarnings)
-                    columnNum++;
                 // The specification adds two columns, specialRuleId and specialRuleShare.
                 if (addSpecificationColumn)
                     columnNum += 2;

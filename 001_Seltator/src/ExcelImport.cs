@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using NPOI.HSSF.UserModel;
@@ -51,10 +52,14 @@ namespace Seltator {
                 // remove the headers row
                 for (int rowIndx = 1; rowIndx < sheet.LastRowNum + 1; rowIndx++) {
                     IRow row = sheet.GetRow(rowIndx);
+                    // A row with no cells at all is not stored in the sheet and is skipped.
+                    if (row == null) continue;
                     CalculationResult calculationResult = new CalculationResult();
 
-                    // row.Cells holds only the cells that exist, so a blank cell earlier in the
-                    // row shifts positions away from the header indexes.
+                    // row.Cells holds only the cells that exist, so every cell up to the header's
+                    // width is made to exist first; a blank cell then keeps later positions on
+                    // the header indexes.
+                    for (int col = 0; col < headerRow.LastCellNum; col++) row.GetCell(col, MissingCellPolicy.CREATE_NULL_AS_BLANK);
                     calculationResult.Class = GetStringResult(row.Cells[classIndx]);
                     calculationResult.IFCMaterial = GetStringResult(row.Cells[ifcMaterialIndx]);
                     calculationResult.ResultStatus = GetStringResult(row.Cells[resultStatusIndx]);
@@ -82,10 +87,10 @@ namespace Seltator {
 
                     double thicknessDouble = -1;
                     if (thickness.Trim() != "") {
-                        // Dots are swapped for commas before parsing, so the result depends on the
-                        // current culture's decimal separator. An unparsable value leaves
-                        // Thickness at 0, while a blank cell keeps -1.
-                        double.TryParse(thickness.Replace(".",","), out thicknessDouble);
+                        // Commas are swapped for dots and parsed in the invariant culture, so "2,5"
+                        // and "2.5" both give 2.5 whatever the current culture. An unparsable
+                        // value leaves Thickness at 0, while a blank cell keeps -1.
+                        double.TryParse(thickness.Replace(",","."), NumberStyles.Float, CultureInfo.InvariantCulture, out thicknessDouble);
                     }
                     calculationResult.Thickness = thicknessDouble;
 
@@ -99,9 +104,9 @@ namespace Seltator {
                 if (sum > 0) list.ForEach(r => r.PercentOfTotal = Math.Round((r.ResultAbsolute * 100.0) / sum, 1));
                 // The last row takes whatever remains of 100 after the rounded shares of the
                 // others, so the column always sums to exactly 100. Example: three equal rows
-                // round to 33.3 each and the last becomes 33.4. This runs even when sum is zero,
-                // giving the last row 100.
-                if (list.Count > 1) list.Last().PercentOfTotal = 100 - list.Take(list.Count - 1).Sum(r => r.PercentOfTotal);
+                // round to 33.3 each and the last becomes 33.4. Without a positive total every
+                // share stays 0.
+                if (sum > 0 && list.Count > 1) list.Last().PercentOfTotal = 100 - list.Take(list.Count - 1).Sum(r => r.PercentOfTotal);
 
                 return list;
             }
@@ -137,12 +142,13 @@ namespace Seltator {
                 // remove the headers row
                 for (int rowIndx = 1; rowIndx < sheet.LastRowNum + 1; rowIndx++) {
                     IRow row = sheet.GetRow(rowIndx);
+                    if (row == null) continue;
                     CalculationResult2 calculationResult = new CalculationResult2();
                     for (int cellIdx = 0; cellIdx < row.Cells.Count; cellIdx++) {
-                        // The value is keyed by the header at the same position. Duplicate header
-                        // names make Add throw, and a row with more cells than headers goes out of
-                        // range.
-                        calculationResult.Values.Add(headers[cellIdx], GetResult(row.Cells[cellIdx])); 
+                        // The value is keyed by the header of the cell's column, so a missing cell
+                        // leaves out only its own header. Duplicate header names make Add throw,
+                        // and a cell beyond the last header goes out of range.
+                        calculationResult.Values.Add(headers[row.Cells[cellIdx].ColumnIndex], GetResult(row.Cells[cellIdx])); 
                     }
                     list.Add(calculationResult);
                 }

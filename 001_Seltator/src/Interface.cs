@@ -238,7 +238,8 @@ namespace Seltator
                 //---Percent of total---
                 foreach (CalculationResult calculationResult in CalcResults)
                 {
-                    calculationResult.PercentOfTotal = Math.Round(calculationResult.ResultAbsolute / TotalQuantity * 100, 1);
+                    // Without a total every share stays 0.
+                    calculationResult.PercentOfTotal = TotalQuantity == 0 ? 0 : Math.Round(calculationResult.ResultAbsolute / TotalQuantity * 100, 1);
                 }
 
                 //---Impart per materials---
@@ -441,13 +442,15 @@ namespace Seltator
         {
             try
             {
+                // Subscribed once, however many requests load or save the cache.
+                AppDomain.CurrentDomain.AssemblyResolve -= CurrentDomain_AssemblyResolve;
                 AppDomain.CurrentDomain.AssemblyResolve += CurrentDomain_AssemblyResolve;
 
                 string appdataPath = Environment.ExpandEnvironmentVariables("%Appdata%") + "\\SeltaDex";
                 System.IO.Directory.CreateDirectory(appdataPath);
                 string cachepath = appdataPath + "\\cache.bin";
 
-                FileStream output = new FileStream(cachepath, FileMode.OpenOrCreate);
+                using FileStream output = new FileStream(cachepath, FileMode.OpenOrCreate);
                 var bf = new BinaryFormatter();
                 bf.Serialize(output, dictApiCache);
 
@@ -468,6 +471,7 @@ namespace Seltator
         {
             try
             {
+                AppDomain.CurrentDomain.AssemblyResolve -= CurrentDomain_AssemblyResolve;
                 AppDomain.CurrentDomain.AssemblyResolve += CurrentDomain_AssemblyResolve;
 
                 string appdataPath = Environment.ExpandEnvironmentVariables("%Appdata%") + "\\SeltaDex";
@@ -478,7 +482,7 @@ namespace Seltator
 
                 if (File.Exists(cachepath))
                 {
-                    var input = new FileStream(cachepath, FileMode.Open);
+                    using var input = new FileStream(cachepath, FileMode.Open);
                     var bf = new BinaryFormatter();
                     dictApiCache = new Dictionary<CacheKey, Tuple<string, string, double, string, string, string>>();
                     dictApiCache = (Dictionary<CacheKey, Tuple<string, string, double, string, string, string>>)bf.Deserialize(input);

@@ -73,8 +73,9 @@ namespace SeltaDex
                     Debug.Print("Anzahl: " + count.ToString());
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Debug.Print("SeltaDex: " + e.Message);
                 return;
             }
             //Export to Excel

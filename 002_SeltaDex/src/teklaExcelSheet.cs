@@ -142,8 +142,7 @@ namespace SeltaDex
                                     // merged items read "Combined 1 rows"; the increment comes
                                     // later.
                                     combinerInfo.Comment = "Combined " + combinedRowCount.ToString() + " rows";
-                                    // A merged row is identified by its parent, though column 1 is
-                                    // always written from ParentUUID anyway.
+                                    // A merged row is identified by its parent in column 1.
                                     combinerInfo.Uuid = combinerInfo.ParentUUID;
                                 }
                             }
@@ -196,7 +195,7 @@ namespace SeltaDex
             }
 
             sh.GetRow(n).GetCell(0).SetCellValue(info.elementName);
-            sh.GetRow(n).GetCell(1).SetCellValue(info.ParentUUID);
+            sh.GetRow(n).GetCell(1).SetCellValue(info.Uuid);
             sh.GetRow(n).GetCell(2).SetCellValue(info.material);
             // The QUANTITY column holds Volume, summed for merged rows.
             sh.GetRow(n).GetCell(3).SetCellValue(info.Volume);

@@ -95,11 +95,11 @@ namespace SeltaDex.Tekla.Tests
             Assert.Equal(new[]
             {
                 "BEAM-1 G1 C30/37 0",
-                "SINGLEREBAR-10 G1  " + Math.Round(BarOf20By5000, 6).ToString(CultureInfo.InvariantCulture),
+                "SINGLEREBAR-10 G10  " + Math.Round(BarOf20By5000, 6).ToString(CultureInfo.InvariantCulture),
                 "SURFACE_TREATMENT-20 G1 SCREED 5",
-                "SURFACE_TREATMENT-22 G1 TILES 1",
+                "SURFACE_TREATMENT-22 G22 TILES 1",
                 "BEAM-2 G2 C30/37 0",
-                "SURFACE_TREATMENT-23 G2 SCREED 4"
+                "SURFACE_TREATMENT-23 G23 SCREED 4"
             }, Rows(xls).Select(r => string.Join(" ", Texts(r, 0, 1, 2)) + " "
                 + Math.Round(r.GetCell(3).NumericCellValue, 6).ToString(CultureInfo.InvariantCulture)));
         }
@@ -110,6 +110,15 @@ namespace SeltaDex.Tekla.Tests
             Export("empty", ClosedUrl());
 
             Assert.Contains("No object found. No export", debug.ToString());
+            Assert.False(Directory.Exists(Path.Combine(appdata, "SeltatorTeklaExport")));
+        }
+
+        [Fact]
+        public void UnreadableObject_IsReportedAndExportsNothing()
+        {
+            Export("unreadable", ClosedUrl(), Obj(1, "BEAM", "C30/37"), Obj(10, "SINGLEREBAR", "", 1, "D20"));
+
+            Assert.Contains("SeltaDex: Input string was not in a correct format", debug.ToString());
             Assert.False(Directory.Exists(Path.Combine(appdata, "SeltatorTeklaExport")));
         }
 

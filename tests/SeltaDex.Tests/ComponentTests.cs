@@ -196,7 +196,7 @@ namespace SeltaDex.Tests
             // Old definitions name these components by id; the host emits them from the plug-in.
             var select = (GH_Component)Instances.ComponentServer.EmitObject(new Guid("cbe0314f-1c33-4cd0-bd24-853c4f587d47"));
             var define = (GH_Component)Instances.ComponentServer.EmitObject(new Guid("eb05852d-ea76-41cd-9fbb-80c026a0f510"));
-            var visualize = (GH_Component)Instances.ComponentServer.EmitObject(new Guid("0974a9cc-443d-47a9-aac1-5cd81983e33d"));
+            var visualize = (GH_SwitcherComponent)Instances.ComponentServer.EmitObject(new Guid("0974a9cc-443d-47a9-aac1-5cd81983e33d"));
             Assert.All(new[] { select, define, visualize }, c => Assert.Equal(GH_Exposure.hidden, c.Exposure));
 
             Solve(select, "timber");
@@ -215,6 +215,19 @@ namespace SeltaDex.Tests
             Assert.Equal(24, VolumeMassProperties.Compute((Brep)construction.GeometryBase).Volume, 9);
             Solve(visualize, new List<object> { construction });
             Assert.Same(construction, One<Construction>(visualize));
+
+            // A construction without geometry ahead of it changes neither its colour, its tag nor the material filter.
+            Construction bare = One<Construction>(Solve(new Component_CreateConstruction_GUI(), new List<object> { One<Material>(Solve(new Component_DefineMaterialSwitcher_GUI(), Profile("res-steel-s355"), null, null, 500.0)) }));
+            bare.ResultAbsolute = 60;
+            Solve(visualize, new List<object> { bare, construction });
+            visualize.FindWidget<MenuRadioButtonGroup>("radiogrp_tags").Pick(1);
+            MenuDropDown materials = visualize.FindWidget<MenuDropDown>("Material");
+            materials.Pick(materials.Items.FindIndex(i => i.name == "Cross-laminated timber panel"));
+            Assert.Same(construction, One<Construction>(visualize));
+            var args = new GH_PreviewArgs();
+            visualize.DrawViewportMeshes(args);
+            Assert.NotEqual(System.Drawing.Color.DimGray.ToArgb(), args.Display.Drawn.Single(d => d.Method == "DrawBrepShaded").Color.ToArgb());
+            Assert.Equal(new[] { "OTHER" }, args.Display.Drawn.Where(d => d.Method == "Draw3dText").Select(d => d.Text));
         }
     }
 }

@@ -1,4 +1,8 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using GH_IO.Serialization;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
@@ -67,6 +71,27 @@ namespace SeltaDex.Workflow.Tests
             Assert.Equal(new[] { "SLAB" }, Output<Construction>(results).Select(c => c.Class));
             Assert.Equal(colours, Shaded(results));
             Assert.Same(objects[3], results.Params.Input[0].Sources.Single());
+        }
+
+        [Serializable]
+        class NotAnLcaObject
+        {
+            internal static bool Built;
+
+            [OnDeserialized]
+            void Done(StreamingContext context) => Built = true;
+        }
+
+        [Fact]
+        public void A_saved_LCA_object_that_names_another_type_is_refused_before_that_type_is_built()
+        {
+            var stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, new NotAnLcaObject());
+            var saved = new GH_Chunk("Object");
+            saved.SetString("Object_bin", Convert.ToBase64String(stream.ToArray()));
+
+            Assert.Throws<SerializationException>(() => new GH_SeltaDex().Read(saved));
+            Assert.False(NotAnLcaObject.Built);
         }
     }
 }

@@ -61,9 +61,11 @@ namespace SeltaDex.Workflow.Tests
             File.WriteAllText(ResourceCollection.ResourceFile, "{}");
             LogIn();
 
-            RunLca(new Construction[0], run: false, update: true);
+            var run = RunLca(new[] { Con("res-concrete-c30", "m3", 10, "SLAB") }, update: true);
 
             Assert.Equal(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "resource_dump.json")), File.ReadAllText(ResourceCollection.ResourceFile));
+            Assert.Empty(run.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
+            Assert.Equal(2400.0, Output<double>(run, 1).Single());
         }
 
         [Fact]

@@ -69,6 +69,20 @@ namespace SeltaDex.Workflow.Tests
         }
 
         [Fact]
+        public void Quintiles_that_do_not_span_one_to_five_still_get_a_colour_each()
+        {
+            List<Construction> inputs = _visualize.Params.Input[0].VolatileData.AllData(true).Select(g => (Construction)g.ScriptVariable()).ToList();
+            (inputs[0].IntensityQuintile, inputs[1].IntensityQuintile, inputs[2].IntensityQuintile) = (2, 4, 5);
+            _visualize.ComputeData();
+
+            _visualize.FindWidget<MenuRadioButtonGroup>("radiogrp_color").Pick(4);
+
+            List<int> colours = Shaded();
+            Assert.Equal(3, colours.Distinct().Count());
+            Assert.Equal(Color.Red.ToArgb(), colours[0]);
+        }
+
+        [Fact]
         public void The_bound_sliders_squeeze_the_colours_into_part_of_the_gradient()
         {
             _visualize.FindWidget<MenuSlider>("low bound").Pick(50);
@@ -93,6 +107,33 @@ namespace SeltaDex.Workflow.Tests
             materials.Pick(materials.Items.FindIndex(i => i.name == "Cross-laminated timber panel"));
             Assert.Equal(new[] { 450.0 }, Output<Construction>(_visualize).Select(c => c.ResultAbsolute));
             Assert.Single(Shaded());
+        }
+
+        [Fact]
+        public void Tags_of_a_filtered_preview_leave_the_class_filter_working()
+        {
+            MenuDropDown classes = _visualize.FindWidget<MenuDropDown>("Class");
+            _visualize.FindWidget<MenuRadioButtonGroup>("radiogrp_tags").Pick(2);
+            classes.Pick(2);
+            Assert.Equal(new[] { "ROOF", "ROOF" }, Preview().Where(d => d.Method == "Draw3dText").Select(d => d.Text));
+
+            classes.Pick(1);
+            Assert.Equal(new[] { "SLAB" }, Output<Construction>(_visualize).Select(c => c.Class));
+        }
+
+        [Fact]
+        public void Class_total_tags_stay_at_their_class_when_a_filter_hides_the_first_part_of_a_class()
+        {
+            Construction wool = Con("res-mineral-wool", "m2", 10, "ROOF", 0), slab = Con("res-timber-clt", "m3", 10, "SLAB", 1), roof = Con("res-timber-clt", "m3", 20, "ROOF", 2);
+            (wool.ResultAbsolute, slab.ResultAbsolute, roof.ResultAbsolute) = (100, 200, 400);
+            _visualize.Params.Input[0].ClearData();
+            _visualize.Params.Input[0].AddVolatileDataList(P0, new List<object> { wool, slab, roof });
+            _visualize.ComputeData();
+            MenuDropDown materials = _visualize.FindWidget<MenuDropDown>("Material");
+            _visualize.FindWidget<MenuRadioButtonGroup>("radiogrp_tags").Pick(5);
+            materials.Pick(materials.Items.FindIndex(i => i.name == "Cross-laminated timber panel"));
+
+            Assert.Equal(new[] { "Class SLAB", "Class ROOF" }, Preview().Where(d => d.Method == "Draw3dText").Select(d => d.Text.Split('\n')[0]));
         }
 
         /// <summary>The preview's draw calls, the colours of a bake and the output: unfiltered, by class SLAB, by timber.</summary>

@@ -68,13 +68,17 @@ namespace Seltator.Tests
         }
 
         [Fact]
-        public void Export_InInchesPutsTheInchThicknessFirstAndNoGrossRowForZeroArea()
+        public void Export_PutsTheThicknessOfTheChosenUnitFirstAndNoGrossRowForZeroArea()
         {
             ISheet sheet = Export(new List<MaterialInfo> { Concrete() }, new List<string>(), 0, UnitTypes.In);
 
             Assert.Equal(new[] { "THICKNESS_IN", "THICKNESS_MM" }, Header(sheet).Skip(4).Take(2));
             Assert.Equal(7.87, sheet.GetRow(1).GetCell(4).NumericCellValue);
             Assert.Equal(1, sheet.LastRowNum);
+
+            sheet = Export(new List<MaterialInfo> { Concrete() }, new List<string>(), 0, UnitTypes.International);
+            Assert.Equal(new[] { "THICKNESS_MM", "THICKNESS_IN" }, Header(sheet).Skip(4).Take(2));
+            Assert.Equal(200, sheet.GetRow(1).GetCell(4).NumericCellValue);
         }
 
         [Fact]
@@ -93,14 +97,14 @@ namespace Seltator.Tests
             ISheet sheet = Export(new List<MaterialInfo> { costly, plain }, new List<string> { "Floor" }, 0, UnitTypes.MM);
 
             string[] header = Header(sheet);
-            Assert.Equal(new[] { "UNIT_COST", "serviceLife", "OCLID", "SOLIDITY", "specialRuleId", "specialRuleShare", "", "WARNINGS", "FLOOR" },
+            Assert.Equal(new[] { "UNIT_COST", "serviceLife", "OCLID", "SOLIDITY", "specialRuleId", "specialRuleShare", "WARNINGS", "FLOOR" },
                 header.Skip(22));
             IRow first = sheet.GetRow(1);
-            Assert.Equal(new object[] { 95.0, 50.0, "res-concrete-c30", string.Empty, "rule-7", 0.5, string.Empty, "check", "2" },
+            Assert.Equal(new object[] { 95.0, 50.0, "res-concrete-c30", string.Empty, "rule-7", 0.5, "check", "2" },
                 first.Cells.Skip(22).Select(ExcelImport.GetResult));
             IRow second = sheet.GetRow(2);
             Assert.Equal(CellType.Blank, second.GetCell(22).CellType);
-            Assert.Equal(CellType.Blank, second.GetCell(30).CellType);
+            Assert.Equal(CellType.Blank, second.GetCell(29).CellType);
         }
 
         [Fact]
@@ -133,13 +137,15 @@ namespace Seltator.Tests
             string[] header = { "CLASS", "IFCMATERIAL", "RESULT_STATUS", "RESULT_ABSOLUTE", "RESULT_BY_VOLUME", "DATA_ID", "DATA_LABEL", "THICKNESS", "UNIT" };
             IRow head = sheet.CreateRow(0);
             for (int i = 0; i < header.Length; i++) head.CreateCell(i).SetCellValue(header[i]);
+            // A null row or value is left out of the sheet, as a spreadsheet leaves out empty rows and cells.
             for (int r = 0; r < rows.Length; r++)
             {
+                if (rows[r] == null) continue;
                 IRow row = sheet.CreateRow(r + 1);
                 for (int i = 0; i < rows[r].Length; i++)
                 {
                     if (rows[r][i] is double d) row.CreateCell(i).SetCellValue(d);
-                    else row.CreateCell(i).SetCellValue((string)rows[r][i]);
+                    else if (rows[r][i] != null) row.CreateCell(i).SetCellValue((string)rows[r][i]);
                 }
             }
             var stream = new MemoryStream();
@@ -166,11 +172,23 @@ namespace Seltator.Tests
         }
 
         [Fact]
-        public void Import_OfZeroResultsGivesTheLastRowEverything()
+        public void Import_ReadsDecimalThicknessesAndCellsByColumnAndSkipsEmptyRows()
+        {
+            object[] noMaterial = Row(2, "2.5");
+            noMaterial[1] = null;
+
+            CalculationResult result = new ExcelImport().GetCalculationResults(ResultsSheet(null, noMaterial)).Single();
+
+            Assert.Equal(2.5, result.Thickness);
+            Assert.Equal(("", "SUCCESS", 2.0, "M3"), (result.IFCMaterial, result.ResultStatus, result.ResultAbsolute, result.Unit));
+        }
+
+        [Fact]
+        public void Import_OfZeroResultsLeavesEveryShareAtZero()
         {
             List<CalculationResult> results = new ExcelImport().GetCalculationResults(ResultsSheet(Row(0, ""), Row(0, ""))).ToList();
 
-            Assert.Equal(new[] { 0.0, 100.0 }, results.Select(r => r.PercentOfTotal));
+            Assert.Equal(new[] { 0.0, 0.0 }, results.Select(r => r.PercentOfTotal));
             Assert.Empty(new ExcelImport().GetCalculationResults(ResultsSheet()));
         }
 
@@ -184,6 +202,19 @@ namespace Seltator.Tests
             Assert.Equal("Ready-mix concrete C30/37", row.Values["MATERIAL"]);
             Assert.Equal(10.0, row.Values["QUANTITY"]);
             Assert.Empty(new ExcelImport().GetWorkBook2(new MemoryStream(new byte[] { 1, 2, 3 })));
+
+            var gapped = new XSSFWorkbook();
+            ISheet sheet = gapped.CreateSheet("Material");
+            foreach (int r in new[] { 0, 2 })
+            {
+                sheet.CreateRow(r).CreateCell(0).SetCellValue(r == 0 ? "CLASS" : "SLAB");
+                sheet.GetRow(r).CreateCell(2).SetCellValue(r == 0 ? "QUANTITY" : "7");
+            }
+            sheet.GetRow(0).CreateCell(1).SetCellValue("MATERIAL");
+            var gappedFile = new MemoryStream();
+            gapped.Write(gappedFile);
+            CalculationResult2 gappedRow = new ExcelImport().GetWorkBook2(new MemoryStream(gappedFile.ToArray())).Single();
+            Assert.Equal(new Dictionary<string, object> { ["CLASS"] = "SLAB", ["QUANTITY"] = "7" }, gappedRow.Values);
 
             string copy = Path.Combine(appdata, "copy.xls");
             new ExcelImport().WriteExcel(ResultsSheet(Row(7, "")), copy);

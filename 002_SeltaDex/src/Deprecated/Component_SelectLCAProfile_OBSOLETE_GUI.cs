@@ -317,9 +317,8 @@ namespace SeltaDex.Deprecated
             if (flag)
             {
                 var unitStrings = _lcaDrop0.Items.Select(x => x.name).ToList();
-                // Matches by substring, so a saved name that is contained in a longer profile name
-                // selects the first such profile.
-                var lastValidUnitIndex = unitStrings.FindIndex(str => str.Contains(last_text));
+                // Matches the whole saved name; with no saved name the first profile is kept.
+                var lastValidUnitIndex = last_text == "" ? 0 : unitStrings.IndexOf(last_text);
                 if(lastValidUnitIndex < 0)
                 {
                     msg = "LCA Profile dropdown menu reset to default. Saved resource was not found in the database.";
@@ -358,6 +357,10 @@ namespace SeltaDex.Deprecated
             // Resources are refiltered on every solve, so the search string and filters always
             // reflect the current inputs.
             updateResources(out msg, search_string);
+            if (msg != "")
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, msg);
+            }
             // After one solve the restore-by-text behaviour is on again until the next filter
             // change.
             flag = true;

@@ -345,9 +345,9 @@ namespace SeltaDex.Deprecated
                 string display_name = classType.Length <= MAXIMUM_MENU_ITEM_LENGTH ? classType :
                     classType.Substring(0, MAXIMUM_MENU_ITEM_LENGTH);
 
-                // Duplicates are detected on the item name, which is the truncated label here. Two
-                // classes sharing their first 20 characters therefore yield one entry.
-                if (!_dropDown_class.Items.Exists(item => item.name == display_name))
+                // Duplicates are detected on the item content, which is the truncated label here.
+                // Two classes sharing their first 20 characters therefore yield one entry.
+                if (!_dropDown_class.Items.Exists(item => item.content == display_name))
                 {
                     _dropDown_class.AddItem(classType, display_name);
                 }
@@ -894,9 +894,10 @@ namespace SeltaDex.Deprecated
                 // invert quintile values
                 if (_activeColorSchemeIndex > 2)
                 {
-                    // Quintiles run 1 to 5, and this flips them so 1 becomes 5 and 5 becomes 1.
-                    // The flip reverses which end of the gradient each quintile gets.
-                    value = 6 - value;
+                    // Quintiles are flipped within the data range, so with quintiles 1 to 5, 1
+                    // becomes 5 and 5 becomes 1. The flip reverses which end of the gradient each
+                    // quintile gets.
+                    value = _lowBound + _highBound - value;
                 }
 
                 // limit value to range
@@ -1136,7 +1137,7 @@ namespace SeltaDex.Deprecated
                 attr.ColorSource = ObjectColorSource.ColorFromObject;
                 attr.ObjectColor = _display_colors[i];
 
-                // If no branch matches, Guid.Empty is still added to obj_ids.
+                // If no branch matches, nothing is added to obj_ids.
                 Guid id = new Guid();
 
                 if (_component_geometry[i] is null) continue;
@@ -1153,7 +1154,7 @@ namespace SeltaDex.Deprecated
                     id = doc.Objects.AddMesh(goo_mesh.Value, attr);
                 }
 
-                obj_ids.Add(id);
+                if (id != Guid.Empty) obj_ids.Add(id);
             }
         }
 

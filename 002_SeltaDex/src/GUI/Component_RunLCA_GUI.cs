@@ -122,13 +122,11 @@ namespace SeltaDex.GUI
                     // An empty message from UpdateMaterials means the update succeeded.
                     string message = ""; ;
                     ResourceCollection.UpdateMaterials(ref message, true);
-                    // Any non-empty message ends the solve here, so the later warnings.Add only
-                    // ever receives an empty string.
+                    // A failed update is reported and the solve goes on with the database as it is.
                     if (message != "")
                     {
-                        return;
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, message);
                     }
-                    warnings.Add(message);
                 }
 
                 bool run = false;

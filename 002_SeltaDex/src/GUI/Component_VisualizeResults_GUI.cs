@@ -380,7 +380,7 @@ namespace SeltaDex.GUI
                 // added again.
                 string displayName = element.Length <= MAXIMUM_MENU_ITEM_LENGTH ? element : element.Substring(0, MAXIMUM_MENU_ITEM_LENGTH);
 
-                if (!_dropDown_class.Items.Exists(item => item.name == displayName))
+                if (!_dropDown_class.Items.Exists(item => item.content == displayName))
                 {
                     _dropDown_class.AddItem(element, displayName);
                 }
@@ -808,12 +808,12 @@ namespace SeltaDex.GUI
 
                     case 1:
                         //unit
-                        _displayTags = _component_units;
+                        _displayTags = _component_units.ToList();
                         break;
 
                     case 2:
                         //class
-                        _displayTags = _component_classes;
+                        _displayTags = _component_classes.ToList();
                         break;
 
                     case 3:
@@ -846,12 +846,12 @@ namespace SeltaDex.GUI
 
                     case 9:
                         //status
-                        _displayTags = _component_status;
+                        _displayTags = _component_status.ToList();
                         break;
 
                     case 10:
                         //comment
-                        _displayTags = _component_comment;
+                        _displayTags = _component_comment.ToList();
                         break;
 
                     default:
@@ -917,10 +917,10 @@ namespace SeltaDex.GUI
 
                 if (_activeColorSchemeIndex > 3)  //invert quintile values
                 {
-                    // Quintile schemes (indices 4 and 5) are flipped so that quintile 1 lands at
-                    // the high end of the gradient, e.g. 1 becomes 5 and 5 becomes 1. Values in
-                    // 1..5 stay in 1..5, so the bounds found in UpdateResults still hold.
-                    value = 6 - value;
+                    // Quintile schemes (indices 4 and 5) are flipped within the bounds found in
+                    // UpdateResults, so that the lowest quintile lands at the high end of the
+                    // gradient, e.g. with quintiles 2 to 5, 2 becomes 5 and 5 becomes 2.
+                    value = _lowBound + _highBound - value;
                 }
 
                 // The value is clamped into the data range before any slider rescaling, so the
@@ -1147,15 +1147,12 @@ namespace SeltaDex.GUI
                     // between them.
                     classList = _dic_resultByClass.Keys.Select(x => x.ToString()).ToList();
 
-                    // Only classes that received a point in classPts keep their tag. Because class
-                    // placement also runs over classPts, point3Ds and _displayTags end up the same
-                    // length.
-                    for (int i = 0; i < _dic_resultByClass.Count; i++)
+                    // Only classes that received a point in classPts keep their tag, taken in the
+                    // order of classPts, which is the order their points were placed in, so
+                    // point3Ds and _displayTags end up the same length and order.
+                    foreach (string className in classPts.Keys)
                     {
-                        if (classPts.ContainsKey(classList[i]))
-                        {
-                            dicTags.Add(_displayTags[i]);
-                        }
+                        dicTags.Add(_displayTags[classList.IndexOf(className)]);
                     }
 
                     _displayTags = dicTags;
@@ -1255,8 +1252,8 @@ namespace SeltaDex.GUI
                 attr = new ObjectAttributes();
                 attr.ColorSource = ObjectColorSource.ColorFromObject;
                 attr.ObjectColor = _display_colors[i];
-                // An empty Guid stays as the id when the geometry type is not one of the three
-                // that are added.
+                // The id stays empty when the geometry type is not one of the three that are
+                // added, and such a part adds no id.
                 Guid id = new Guid();
                 var geo = _component_geometry[i];
 
@@ -1271,7 +1268,8 @@ namespace SeltaDex.GUI
                     id = doc.Objects.AddMesh((Mesh)geo, attr);
 
                 // One id is added per baked part, in the order of the geometry list.
-                obj_ids.Add(id);
+                if (id != Guid.Empty)
+                    obj_ids.Add(id);
             }
         }
 

@@ -206,12 +206,12 @@ namespace SeltaDex.HelperLibraries
                     material.Unit = "UNIT";
                     break;
                 case "kg":
-                    material.Mass = (int)material.Quantity;
+                    material.Mass = material.Quantity;
                     material.Unit = "KG";
                     break;
                 case "ton":
                     material.Quantity *= 1000;
-                    material.Mass = (int)material.Quantity;
+                    material.Mass = material.Quantity;
                     material.Unit = "KG";
                     break;
           
@@ -284,7 +284,7 @@ namespace SeltaDex.HelperLibraries
 
                 for (int i = 0; i < components.Count; i++)
                 {
-                    components[i].ResultShare = Math.Round((components[i].ResultAbsolute / ResultAbsoluteSum) * 100, 1); // round to 1 decimal
+                    components[i].ResultShare = ResultAbsoluteSum == 0 ? 0 : Math.Round((components[i].ResultAbsolute / ResultAbsoluteSum) * 100, 1); // round to 1 decimal, none without a total
 
                 string key = components[i].Elements[0].Resource.FullName + components[i].Elements[0].Units + components[i].Class;
                     if (!groupedAbsoluteResults.ContainsKey(key))

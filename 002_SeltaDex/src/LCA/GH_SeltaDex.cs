@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 using System.IO;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
@@ -51,7 +53,7 @@ namespace SeltaDex.LCA
 
         public override string ToString()
         {
-            return this.Value.ToString();
+            return this.Value == null ? "Null" : this.Value.ToString();
        
         }
 
@@ -86,7 +88,7 @@ namespace SeltaDex.LCA
             string serialisedPreview = "";
             if (reader.TryGetString("Object_bin", ref serialisedPreview))
             {
-                IFormatter format1 = new BinaryFormatter();
+                IFormatter format1 = new BinaryFormatter { Binder = new LcaObjectBinder() };
                 MemoryStream stream1 = new MemoryStream(Convert.FromBase64String(serialisedPreview));
 
                 try
@@ -102,6 +104,37 @@ namespace SeltaDex.LCA
             }
 
             return base.Read(reader);
+        }
+
+        /// <summary>
+        /// Lets the formatter build only what an LCA object holds: the types of the plug-in, of
+        /// Seltator, of the geometry and of Grasshopper's goo, plain values, texts, ids, and
+        /// lists and arrays of them. A stored object string that names any other type is refused.
+        /// </summary>
+        sealed class LcaObjectBinder : SerializationBinder
+        {
+            static readonly Assembly[] Owned = { typeof(GH_SeltaDex).Assembly, typeof(Seltator.UnitTypes).Assembly, typeof(Rhino.Geometry.GeometryBase).Assembly };
+            static readonly Type[] Plain = { typeof(string), typeof(Guid), typeof(List<>) };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !Allowed(type))
+                {
+                    throw new SerializationException("A stored LCA object may not hold " + typeName);
+                }
+                return type;
+            }
+
+            static bool Allowed(Type type)
+            {
+                if (type.IsArray)
+                    return Allowed(type.GetElementType());
+                if (type.IsGenericType && !type.IsGenericTypeDefinition)
+                    return Allowed(type.GetGenericTypeDefinition()) && type.GetGenericArguments().All(Allowed);
+                return type.IsPrimitive || Plain.Contains(type) || Owned.Contains(type.Assembly)
+                    || (type.Assembly == typeof(GH_Goo<>).Assembly && type.Namespace == typeof(GH_Goo<>).Namespace);
+            }
         }
     }
 }

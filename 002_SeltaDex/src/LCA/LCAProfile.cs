@@ -37,6 +37,10 @@ namespace SeltaDex.LCA
             this.Area = other.Area;
             this.Areas = other.Areas;
             this.AllowedUnits = other.AllowedUnits;
+            this.IsMultiPart = other.IsMultiPart;
+            this.FixedThickness_MM = other.FixedThickness_MM;
+            this.DefaultThickness_MM = other.DefaultThickness_MM;
+            this.EnabledPurposes = other.EnabledPurposes;
         }
         [JsonProperty(PropertyName = "_id")]
         public string Id { get; set; }
@@ -83,7 +87,7 @@ namespace SeltaDex.LCA
         public override string ToString()
         {
             string t = "";
-            foreach(string has in this.AllowedUnits)
+            foreach(string has in this.AllowedUnits ?? new List<string>())
             {
                 t += has + ", ";
             }

@@ -79,11 +79,13 @@ namespace SeltaDex.UIWidgets
             System.Drawing.PointF canvas_center_point = Instances.ActiveCanvas.Viewport.
                 ControlMidPoint;
             System.Drawing.Size canvas_size = ((System.Windows.Forms.Control)Instances.ActiveCanvas).Size;
+            // The midpoint is relative to the canvas control, so it is turned into a screen point.
+            System.Drawing.Point screen_point = ((System.Windows.Forms.Control)Instances.ActiveCanvas).PointToScreen(
+                System.Drawing.Point.Truncate(canvas_center_point));
             
-            // The form's top-left corner, not its centre, lands on the midpoint. The casts
-            // truncate, so 412.8 becomes 412.
-            Location = new Point((int)canvas_center_point.X, (int)
-                canvas_center_point.Y);
+            // The form's top-left corner, not its centre, lands on the midpoint. Truncate cuts, so
+            // 412.8 becomes 412.
+            Location = new Point(screen_point.X, screen_point.Y);
             Topmost = true;
 
             Label message_label = new()

@@ -96,15 +96,20 @@ namespace SeltaDex.Utilities
                 {
                     var msg_ = new LoadingForm("Installing SeltaDex Database...");
                     msg_.Show();
-                    Directory.CreateDirectory(ResourceDir);
-                    Guid InfoID = new SeltaDexInfo().Id;
-                    Grasshopper.Kernel.GH_AssemblyInfo DLLaddress = Grasshopper.Instances.ComponentServer.FindAssembly(InfoID);
-                    String a = DLLaddress.Location;
-                    String b = System.IO.Path.GetDirectoryName(a);
+                    try
+                    {
+                        Directory.CreateDirectory(ResourceDir);
+                        Guid InfoID = new SeltaDexInfo().Id;
+                        Grasshopper.Kernel.GH_AssemblyInfo DLLaddress = Grasshopper.Instances.ComponentServer.FindAssembly(InfoID);
+                        String a = DLLaddress.Location;
+                        String b = System.IO.Path.GetDirectoryName(a);
 
-                    System.IO.File.Copy(b + @"\resource_dump.json", ResourceFile);
-
-                    msg_.Close();
+                        System.IO.File.Copy(b + @"\resource_dump.json", ResourceFile);
+                    }
+                    finally
+                    {
+                        msg_.Close();
+                    }
                 }
 
 
