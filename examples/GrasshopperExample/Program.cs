@@ -31,10 +31,10 @@ namespace GrasshopperExample
             }
             double[] size = args.Skip(1).Take(3).Select(double.Parse).ToArray();
 
-            // The plug-in's build output of the same configuration: <repo>/002_SeltaDex/bin/<configuration>/net48/.
+            // The plug-in's build output of the same configuration: <repo>/SeltaDex/bin/<configuration>/net48/.
             string exeDir = AppDomain.CurrentDomain.BaseDirectory;
             string configuration = Path.GetFileName(Path.GetDirectoryName(exeDir.TrimEnd(Path.DirectorySeparatorChar)));
-            string gha = Path.GetFullPath(Path.Combine(exeDir, "..", "..", "..", "..", "..", "002_SeltaDex", "bin", configuration, "net48", "SeltaDex.gha"));
+            string gha = Path.GetFullPath(Path.Combine(exeDir, "..", "..", "..", "..", "..", "SeltaDex", "bin", configuration, "net48", "SeltaDex.gha"));
             Instances.ComponentServer.LoadAssembly(gha);
             var document = new GH_Document();
             Instances.ActiveCanvas = new GH_Canvas { Document = document };
