@@ -275,7 +275,7 @@ namespace Seltator
                 return;
             var columnCount = 4;
              
-            var naRow = sheet.CreateRow(rowNumber);
+            sheet.CreateRow(rowNumber);
             var row = sheet.CreateRow(rowNumber + 1);
             for (int col = 0; col < columnCount; col++)
                 row.CreateCell(col);

@@ -44,7 +44,7 @@ namespace Seltator {
                 int thicknessIndx = headerRow.Cells.FindIndex(c => c.StringCellValue.ToUpper() == "THICKNESS");
                 int unitIndx = headerRow.Cells.FindIndex(c => c.StringCellValue.ToUpper() == "UNIT");
                 int typeIndx = headerRow.Cells.FindIndex(c => c.StringCellValue.ToUpper() == "TYPE");
-                int USERCLASSIFICATIONIndx = headerRow.Cells.FindIndex(c => c.StringCellValue.ToUpper() == "USERCLASSIFICATION");
+                int userClassificationIndx = headerRow.Cells.FindIndex(c => c.StringCellValue.ToUpper() == "USERCLASSIFICATION");
                 int categoryIndx = headerRow.Cells.FindIndex(c => c.StringCellValue.ToUpper() == "CATEGORY");
 
                 double sum = 0;
@@ -63,19 +63,19 @@ namespace Seltator {
                     calculationResult.Class = GetStringResult(row.Cells[classIndx]);
                     calculationResult.IFCMaterial = GetStringResult(row.Cells[ifcMaterialIndx]);
                     calculationResult.ResultStatus = GetStringResult(row.Cells[resultStatusIndx]);
-                    calculationResult.ResultAbsolute = (GetNumericResult(row.Cells[resultAbsoluteIndx]));
-                    calculationResult.ResultByVolume = (GetNumericResult(row.Cells[resultByVolumeIndx]));
+                    calculationResult.ResultAbsolute = GetNumericResult(row.Cells[resultAbsoluteIndx]);
+                    calculationResult.ResultByVolume = GetNumericResult(row.Cells[resultByVolumeIndx]);
                     calculationResult.IdData = GetStringResult(row.Cells[idDataIndx]);
                     calculationResult.DataLabel = GetStringResult(row.Cells[dataLabelIndx]);
                     // These columns are optional: the list-and-index overloads return 0 or an
                     // empty string when the header is absent.
-                    calculationResult.IntensityQuintile = (GetNumericResult(row.Cells, intensityQuintileIndx));
-                    calculationResult.AbsoluteShareQuintile = (GetNumericResult(row.Cells, absoluteShareQuintileIndx));
+                    calculationResult.IntensityQuintile = GetNumericResult(row.Cells, intensityQuintileIndx);
+                    calculationResult.AbsoluteShareQuintile = GetNumericResult(row.Cells, absoluteShareQuintileIndx);
                     calculationResult.Warning = GetStringResult(row.Cells, warningIndx);
                     string thickness = GetStringResult(row.Cells, thicknessIndx);
                     calculationResult.Unit = GetStringResult(row.Cells, unitIndx);
                     calculationResult.Type = GetStringResult(row.Cells, typeIndx);
-                    calculationResult.UserClassification = GetStringResult(row.Cells, USERCLASSIFICATIONIndx);
+                    calculationResult.UserClassification = GetStringResult(row.Cells, userClassificationIndx);
                     calculationResult.Category = GetStringResult(row.Cells, categoryIndx);
 
                     double tryThickness = 0.0;
@@ -124,14 +124,14 @@ namespace Seltator {
             using (MemoryStream ms = new MemoryStream()) {
                 stream.CopyTo(ms);
                 ms.Position = 0;
-                XSSFWorkbook hssfwb = null;
+                XSSFWorkbook xssfwb = null;
                 try {
-                    hssfwb = new XSSFWorkbook(ms);
+                    xssfwb = new XSSFWorkbook(ms);
                 } catch {
                     return list;
                 }
 
-                ISheet sheet = hssfwb.GetSheetAt(0);
+                ISheet sheet = xssfwb.GetSheetAt(0);
                 if (sheet.LastRowNum < 1) return list;
 
                 IRow headerRow = sheet.GetRow(0);

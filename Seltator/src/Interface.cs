@@ -77,7 +77,6 @@ namespace Seltator
             }
             else
             { //Else call cloud for result
-                List<string> errors = Enumerable.Empty<string>().ToList();
                 ExcelExport excelexport = new ExcelExport();
                 try
                 {
@@ -103,9 +102,9 @@ namespace Seltator
 
         private IEnumerable<CalculationResult> UpdateResults(List<MaterialInfo> materials)
         {
-            double Quantity_2 = 0.0;
+            double quantity = 0.0;
             double ImpactPerUnit = 0.0;
-            double TotalQuantity = 0.0;
+            double TotalResult = 0.0;
             Dictionary<QuintileKey, double> dicResult = new Dictionary<QuintileKey, double>();
             Dictionary<QuintileKey, double> dicResultByVol = new Dictionary<QuintileKey, double>();
 
@@ -122,31 +121,30 @@ namespace Seltator
                     //---
                     switch (item.Unit)
                     {
-                        case "M3": Quantity_2 = item.Volume;
+                        case "M3": quantity = item.Volume;
                             break;
-                        case "M2": Quantity_2 = item.Area;
+                        case "M2": quantity = item.Area;
                             break;
-                        case "M": Quantity_2 = item.Length;
+                        case "M": quantity = item.Length;
                             break;
-                        case "KG": Quantity_2 = item.Mass;
+                        case "KG": quantity = item.Mass;
                             break;
-                        case "UNIT": Quantity_2 = item.Pcs;
+                        case "UNIT": quantity = item.Pcs;
                             break;
                         //Imperial---
-                        case "FT": Quantity_2 = item.LengthFt;
+                        case "FT": quantity = item.LengthFt;
                             break;
-                        case "SQ FT": Quantity_2 = item.AreaSqFt;
+                        case "SQ FT": quantity = item.AreaSqFt;
                             break;
-                        case "CU FT": Quantity_2 = item.VolumeCuFt;
+                        case "CU FT": quantity = item.VolumeCuFt;
                             break;
-                        case "CU YD": Quantity_2 = item.VolumeCuYd;
+                        case "CU YD": quantity = item.VolumeCuYd;
                             break;
                         default:
                             break;
                     }
-                    double impport = (ImpactPerUnit);
-                    double result = impport * Quantity_2;
-                    TotalQuantity += result;
+                    double result = ImpactPerUnit * quantity;
+                    TotalResult += result;
                 }
 
                 foreach (MaterialInfo item in materials)
@@ -161,24 +159,24 @@ namespace Seltator
 
                     switch (item.Unit)
                     {
-                        case "M3": Quantity_2 = item.Volume;
+                        case "M3": quantity = item.Volume;
                             break;
-                        case "M2": Quantity_2 = item.Area;
+                        case "M2": quantity = item.Area;
                             break;
-                        case "M": Quantity_2 = item.Length;
+                        case "M": quantity = item.Length;
                             break;
-                        case "KG": Quantity_2 = item.Mass;
+                        case "KG": quantity = item.Mass;
                             break;
-                        case "UNIT": Quantity_2 = item.Pcs;
+                        case "UNIT": quantity = item.Pcs;
                             break;
                         //Imperial---
-                        case "FT": Quantity_2 = item.LengthFt;
+                        case "FT": quantity = item.LengthFt;
                             break;
-                        case "SQ FT": Quantity_2 = item.AreaSqFt;
+                        case "SQ FT": quantity = item.AreaSqFt;
                             break;
-                        case "CU FT": Quantity_2 = item.VolumeCuFt;
+                        case "CU FT": quantity = item.VolumeCuFt;
                             break;
-                        case "CU YD": Quantity_2 = item.VolumeCuYd;
+                        case "CU YD": quantity = item.VolumeCuYd;
                             break;
                         default:
                             break;
@@ -187,28 +185,23 @@ namespace Seltator
                     //Get material properties
                     string name = item.Material;
                     string category = item.Category;
-                    string family = item.Family;
                     string type = item.Type;
                     string classif = item.Class;
                     string unit = item.Unit.ToLower();
                     double thickness = item.Thickness;
 
-                    double impPerUnit = ImpactPerUnit;
-                    double result = ImpactPerUnit * Quantity_2;
+                    double result = ImpactPerUnit * quantity;
                     bool isThicknessvalid = item.IsValidThickness;
                     //---Post-cache fetch variables
                     double PercentOfTotal = 0.0;
                     int IntensityQuintile = 0;
                     int AbsoluteShareQuintile = 0;
-                    string resourceid = matresId;
-                    string datalabel = matresName;
-                    bool isComposite = item.Composite;
                     string userClassification = item.UserClassification;
 
                     if (resultStatus != "IGNORED")
                     {
                         dicResult.Add(new QuintileKey(category, classif, name, type, unit, thickness, result), result);
-                        dicResultByVol.Add(new QuintileKey(category, classif, name, type, unit, thickness, result), impPerUnit);
+                        dicResultByVol.Add(new QuintileKey(category, classif, name, type, unit, thickness, result), ImpactPerUnit);
                     }
 
                     CalculationResult calcResult = new CalculationResult();
@@ -219,10 +212,10 @@ namespace Seltator
                     calcResult.IFCMaterial = name;
                     calcResult.ResultStatus = resultStatus;
                     calcResult.ResultAbsolute = result;
-                    calcResult.ResultByVolume = impPerUnit;
+                    calcResult.ResultByVolume = ImpactPerUnit;
                     //--User-updatable---
-                    calcResult.IdData = resourceid;
-                    calcResult.DataLabel = datalabel;
+                    calcResult.IdData = matresId;
+                    calcResult.DataLabel = matresName;
                     //---Data that is from user-updatable sources
                     calcResult.PercentOfTotal = PercentOfTotal;
                     calcResult.IntensityQuintile = IntensityQuintile;
@@ -239,7 +232,7 @@ namespace Seltator
                 foreach (CalculationResult calculationResult in CalcResults)
                 {
                     // Without a total every share stays 0.
-                    calculationResult.PercentOfTotal = TotalQuantity == 0 ? 0 : Math.Round(calculationResult.ResultAbsolute / TotalQuantity * 100, 1);
+                    calculationResult.PercentOfTotal = TotalResult == 0 ? 0 : Math.Round(calculationResult.ResultAbsolute / TotalResult * 100, 1);
                 }
 
                 //---Impart per materials---
@@ -337,13 +330,13 @@ namespace Seltator
                 if (apimaterials != null)
                 {
                     //--Prevent duplicates from EPDs
-                    List<Tuple<string, string, string>> resultistemslist = new List<Tuple<string, string, string>>();
+                    List<Tuple<string, string, string>> resultItemsList = new List<Tuple<string, string, string>>();
                     //--Store to cache
                     foreach (MaterialInfo material in apimaterials)
                     {
-                        if (resultistemslist.Any(m => m.Item1 == material.Class && m.Item2 == material.ResourceId && m.Item3 == material.Unit))
+                        if (resultItemsList.Any(m => m.Item1 == material.Class && m.Item2 == material.ResourceId && m.Item3 == material.Unit))
                         { continue; }
-                        resultistemslist.Add(new Tuple<string, string, string>(material.Class, material.ResourceId, material.Unit));
+                        resultItemsList.Add(new Tuple<string, string, string>(material.Class, material.ResourceId, material.Unit));
 
                         List<CalculationResult> lstmatres = CalcResults.Where(r => (r.IdData.Equals(material.ResourceId) ||
                         r.IFCMaterial.Equals(material.Material, StringComparison.InvariantCultureIgnoreCase))
@@ -361,9 +354,8 @@ namespace Seltator
                             string type = matres.Type;
                             string unit = matres.Unit.ToUpper();
                             double thickness = matres.Thickness;
-                            double quantity = matres.ResultByVolume;
+                            double impactPerUnit = matres.ResultByVolume;
 
-                            double impact = material.Quantity;
                             string datalabel = matres.DataLabel;
                             string idData = matres.IdData;
                             string userClassification = matres.UserClassification;
@@ -377,11 +369,11 @@ namespace Seltator
                                 bool igkey_exists = dictApiCache.Keys.Any(p => p.Class == classif && p.Name == name && p.Type == type && p.Unit == unit && p.Thickness == thickness);
                                 if (!igkey_exists)
                                 {
-                                    double igQuantity = 0.0;
+                                    double igImpactPerUnit = 0.0;
                                     string igIdData = Guid.NewGuid().ToString();
                                     string igDatalabel = "none";
 
-                                    dictApiCache.Add(igkey, new Tuple<string, string, double, string, string, string>(igIdData, igDatalabel, igQuantity, "", resultStatus, warning));
+                                    dictApiCache.Add(igkey, new Tuple<string, string, double, string, string, string>(igIdData, igDatalabel, igImpactPerUnit, "", resultStatus, warning));
                                 }
                             }
                             else
@@ -393,17 +385,15 @@ namespace Seltator
                                 {
                                     if (idData.Trim() != "")
                                     {
-                                        double Quantity = quantity;
-
-                                        dictApiCache.Add(key, new Tuple<string, string, double, string, string, string>(idData, datalabel, Quantity, userClassification, resultStatus, warning));
+                                        dictApiCache.Add(key, new Tuple<string, string, double, string, string, string>(idData, datalabel, impactPerUnit, userClassification, resultStatus, warning));
                                     }
                                     else //--not-found
                                     {
-                                        double Quantity = 0.0;
+                                        double ImpactPerUnit = 0.0;
                                         string IdData = Guid.NewGuid().ToString();
                                         string Datalabel = "none";
 
-                                        dictApiCache.Add(key, new Tuple<string, string, double, string, string, string>(IdData, Datalabel, Quantity, "", resultStatus, warning));
+                                        dictApiCache.Add(key, new Tuple<string, string, double, string, string, string>(IdData, Datalabel, ImpactPerUnit, "", resultStatus, warning));
                                     }
                                 }
                             }
@@ -548,7 +538,6 @@ namespace Seltator
         {
             //-- Set the security token
             Http.getSecurityToken(securitytoken, originatingsystem);
-            List<string> errors = Enumerable.Empty<string>().ToList();
             ExcelExport excelexport = new ExcelExport();
             try
             {
@@ -715,14 +704,14 @@ namespace Seltator
         private Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
         {
             Assembly MyAssembly = null;
-            String strTmp = args.Name.Split(',')[0];
+            String requestedName = args.Name.Split(',')[0];
 
             //---Find
             Assembly[] currentAssemblies = AppDomain.CurrentDomain.GetAssemblies();
             foreach (Assembly item in currentAssemblies)
             {
-                String strFinalStr = item.FullName.Split(',')[0];
-                if (strTmp == strFinalStr)
+                String loadedName = item.FullName.Split(',')[0];
+                if (requestedName == loadedName)
                 {
                     MyAssembly = item;
                     break;
