@@ -78,9 +78,8 @@ namespace SeltaDex.UIWidgets
             // construction throws.
             System.Drawing.PointF canvas_center_point = Instances.ActiveCanvas.Viewport.
                 ControlMidPoint;
-            System.Drawing.Size canvas_size = ((System.Windows.Forms.Control)Instances.ActiveCanvas).Size;
             // The midpoint is relative to the canvas control, so it is turned into a screen point.
-            System.Drawing.Point screen_point = ((System.Windows.Forms.Control)Instances.ActiveCanvas).PointToScreen(
+            System.Drawing.Point screen_point = Instances.ActiveCanvas.PointToScreen(
                 System.Drawing.Point.Truncate(canvas_center_point));
             
             // The form's top-left corner, not its centre, lands on the midpoint. Truncate cuts, so

@@ -10,7 +10,7 @@ namespace SeltaDex.UIWidgets
     public class LoginDialog : Dialog<DialogResult>
     {
         TextBox _textBoxUsername;
-        PasswordBox _passBoxUsername;
+        PasswordBox _passBoxPassword;
 
         public string Username;
         public string Password;
@@ -39,8 +39,8 @@ namespace SeltaDex.UIWidgets
             Label label_username = new() { Text = "Username" };
             Label label_pass = new() { Text = "Password" };
             _textBoxUsername = new() { Width = 200, Height = 25 };
-            _passBoxUsername = new() { Width = 200, Height = 25 };
-            _passBoxUsername.PasswordChar = '•';
+            _passBoxPassword = new() { Width = 200, Height = 25 };
+            _passBoxPassword.PasswordChar = '•';
 
 
             TableLayout table_inputs = new()
@@ -50,7 +50,7 @@ namespace SeltaDex.UIWidgets
                 Rows =
                 {
                     new TableRow(label_username, new TableCell(_textBoxUsername, true)),
-                    new TableRow(label_pass, new TableCell(_passBoxUsername, true)),
+                    new TableRow(label_pass, new TableCell(_passBoxPassword, true)),
                 }
             };
             TableLayout table_buttons = new()
@@ -78,7 +78,7 @@ namespace SeltaDex.UIWidgets
             // Values are copied only on OK. After Cancel, or any other way of closing, Username
             // and Password stay null.
             Username = _textBoxUsername.Text;
-            Password = _passBoxUsername.Text;
+            Password = _passBoxPassword.Text;
 
             Close(DialogResult.Ok);
         }

@@ -45,10 +45,10 @@ namespace SeltaDex.UIWidgets
             }
             graphics.FillEllipse(Active ? Brushes.Black : Brushes.White, circle);
             graphics.DrawEllipse(Pens.Black, circle);
-            RectangleF text = _alignment == Alignment.Horizontal
+            RectangleF textBounds = _alignment == Alignment.Horizontal
                 ? new RectangleF(Bounds.X + 16, Bounds.Y, Bounds.Width - 16, RowHeight)
                 : new RectangleF(Bounds.X, Bounds.Y + RowHeight, Bounds.Width, RowHeight);
-            DrawText(graphics, Text, text);
+            DrawText(graphics, Text, textBounds);
         }
     }
 }

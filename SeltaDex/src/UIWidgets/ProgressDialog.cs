@@ -13,7 +13,7 @@ namespace SeltaDex.UIWidgets
         TextBox _textBoxUsername;
 
         /// <summary>Password box control for secure password entry.</summary>
-        PasswordBox _passBoxUsername;
+        PasswordBox _passBoxPassword;
 
         /// <summary>Username field.</summary>
         public string Username;
@@ -46,9 +46,9 @@ namespace SeltaDex.UIWidgets
             Label label_username = new() { Text = "Username" };
             Label label_pass = new() { Text = "Password" };
             _textBoxUsername = new() { Width = 200, Height = 25 };
-            _passBoxUsername = new() { Width = 200, Height = 25 };
+            _passBoxPassword = new() { Width = 200, Height = 25 };
             // The mask only affects display. The box's Text still holds the typed characters.
-            _passBoxUsername.PasswordChar = '•';
+            _passBoxPassword.PasswordChar = '•';
 
             // Passing true to TableCell scales that column, so the inputs take the extra width
             // rather than the labels.
@@ -59,7 +59,7 @@ namespace SeltaDex.UIWidgets
                 Rows =
                 {
                     new TableRow(label_username, new TableCell(_textBoxUsername, true)),
-                    new TableRow(label_pass, new TableCell(_passBoxUsername, true)),
+                    new TableRow(label_pass, new TableCell(_passBoxPassword, true)),
                 }
             };
 
