@@ -47,30 +47,30 @@ namespace SeltaDex.GUI
             mngr.RegisterUnit(runCloudUnit);
 
             // componentType as an extenable menu widget
-            GH_ExtendableMenu runCloud = new GH_ExtendableMenu(0, "Web");
-            runCloud.Name = "Run LCA in Cloud";
-            runCloud.Header = "Run LCA in Cloud";
+            GH_ExtendableMenu runCloudMenu = new GH_ExtendableMenu(0, "Web");
+            runCloudMenu.Name = "Run LCA in Cloud";
+            runCloudMenu.Header = "Run LCA in Cloud";
 
             //Construct the menu and flags
-            runCloud.Expand();
+            runCloudMenu.Expand();
 
             runCloudUnit.RegisterInputParam(new Param_Boolean(), "Run in Cloud", "Run in Cloud", "Run LCA on the Web of SeltaDex.", GH_ParamAccess.item);
             runCloudUnit.Inputs[0].Parameter.Optional = true;
             runCloudUnit.RegisterInputParam(new Param_Number(), "Gross Area", "Gross Area", "Building gross area [m²].", GH_ParamAccess.item);
             runCloudUnit.Inputs[1].Parameter.Optional = true;
-            runCloud.RegisterInputPlug(runCloudUnit.Inputs[0]);
-            runCloud.RegisterInputPlug(runCloudUnit.Inputs[1]);
+            runCloudMenu.RegisterInputPlug(runCloudUnit.Inputs[0]);
+            runCloudMenu.RegisterInputPlug(runCloudUnit.Inputs[1]);
 
-            runCloudUnit.AddMenu(runCloud);
+            runCloudUnit.AddMenu(runCloudMenu);
 
             //NEW Update button
-            GH_ExtendableMenu runCloud2 = new GH_ExtendableMenu(1, "Update Database");
+            GH_ExtendableMenu updateMenu = new GH_ExtendableMenu(1, "Update Database");
 
-            runCloud2.Name = "Update Database";
-            runCloud2.Header = "Update";
+            updateMenu.Name = "Update Database";
+            updateMenu.Header = "Update";
 
             //Construct the menu and flags
-            runCloud2.Expand();
+            updateMenu.Expand();
 
             // Defaults to false, so the database is not updated unless the user asks for it.
             runCloudUnit.RegisterInputParam(new Param_Boolean(), "Update Database", "Update",
@@ -78,9 +78,9 @@ namespace SeltaDex.GUI
 
             runCloudUnit.Inputs[2].Parameter.Optional = true;
 
-            runCloud2.RegisterInputPlug(runCloudUnit.Inputs[2]);
+            updateMenu.RegisterInputPlug(runCloudUnit.Inputs[2]);
 
-            runCloudUnit.AddMenu(runCloud2);
+            runCloudUnit.AddMenu(updateMenu);
 
         }
         #endregion
@@ -120,7 +120,7 @@ namespace SeltaDex.GUI
                 if (updateMat)
                 {
                     // An empty message from UpdateMaterials means the update succeeded.
-                    string message = ""; ;
+                    string message = "";
                     ResourceCollection.UpdateMaterials(ref message, true);
                     // A failed update is reported and the solve goes on with the database as it is.
                     if (message != "")
@@ -141,7 +141,7 @@ namespace SeltaDex.GUI
                 }
 
                 // get inputs
-                GH_Structure<GH_SeltaDex> tree = new GH_Structure<GH_SeltaDex>();
+                GH_Structure<GH_SeltaDex> tree;
                 // get a list of constructions
                 List<Construction> constructions = new List<Construction>();
                 // Rejects the tree if any item is null, which happens when an upstream conditional

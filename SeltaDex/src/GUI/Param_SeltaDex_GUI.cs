@@ -72,8 +72,8 @@ namespace SeltaDex.GUI
                 // Other goo is read as GH_Goo of object and its Value is cast to ISeltaDex. Goo of
                 // a different generic type gives null here, and a value that is not ISeltaDex
                 // makes the cast throw.
-                var check = (data as GH_Goo<object>);
-                return new GH_SeltaDex((ISeltaDex)check.Value);
+                var goo = data as GH_Goo<object>;
+                return new GH_SeltaDex((ISeltaDex)goo.Value);
             }
             else
                 throw new Exception("Cast impossible.");

@@ -125,8 +125,8 @@ namespace SeltaDex.HelperLibraries
             {
                 for (int i = 0; i < components[ci].Elements.Count; i++)
                 {
-                    string groupIndex = components[ci].Class + "_" + components[ci].Elements[i].Resource.Id + "_" + components[ci].Elements[i].Units + "_" + components[ci].Elements[i].Thickness.ToString() + "_" + components[ci].Comment;
-                    if (group==false ||  group_assets.ContainsKey(groupIndex) == false)
+                    string groupKey = components[ci].Class + "_" + components[ci].Elements[i].Resource.Id + "_" + components[ci].Elements[i].Units + "_" + components[ci].Elements[i].Thickness.ToString() + "_" + components[ci].Comment;
+                    if (group==false ||  group_assets.ContainsKey(groupKey) == false)
                     {
                         Seltator.MaterialInfo material = new Seltator.MaterialInfo(i, ci);
                         material.Material = components[ci].Elements[i].Resource.FullName;
@@ -153,7 +153,7 @@ namespace SeltaDex.HelperLibraries
                         // else all assets are sent to further calculations
                         if (group)
                         {
-                            group_assets.Add(groupIndex, material);
+                            group_assets.Add(groupKey, material);
                         }
                         else
                         {
@@ -163,7 +163,7 @@ namespace SeltaDex.HelperLibraries
                     }
                     else if (group)
                     {
-                        group_assets[groupIndex].Quantity += components[ci].Elements[i].Quantity;
+                        group_assets[groupKey].Quantity += components[ci].Elements[i].Quantity;
                     }
                     
                 }
@@ -313,28 +313,28 @@ namespace SeltaDex.HelperLibraries
             List<string> sortedGroupedResultsAbsolute = groupedAbsoluteResults.Keys.OrderByDescending(x=>groupedAbsoluteResults[x]).ToList();
             List<string> sortedGroupedResultsRelative = groupedAbsoluteResults.Keys.OrderByDescending(x => groupedRelativeResults[x]).ToList();
 
-            int i2 = 1;
-            double quintileside = sortedGroupedResultsAbsolute.Count / 5.0;
+            int rank = 1;
+            double quintileSize = sortedGroupedResultsAbsolute.Count / 5.0;
             for (int i=0; i <sortedGroupedResultsAbsolute.Count; i++)
             {
                 absoluteQuintile.Add(sortedGroupedResultsAbsolute[i],0.0);
                 relativeQuintile.Add(sortedGroupedResultsRelative[i], 0.0);
-                if (i2 <= Math.Round(quintileside))
+                if (rank <= Math.Round(quintileSize))
                 {
                     absoluteQuintile[sortedGroupedResultsAbsolute[i]] = 1;
                     relativeQuintile[sortedGroupedResultsRelative[i]] = 1;
                 }
-                else if (i2 > Math.Round(quintileside) & i2 <= Math.Round(2 * quintileside))
+                else if (rank > Math.Round(quintileSize) & rank <= Math.Round(2 * quintileSize))
                 {
                     absoluteQuintile[sortedGroupedResultsAbsolute[i]] = 2;
                     relativeQuintile[sortedGroupedResultsRelative[i]] = 2;
                 }
-                else if (i2 > Math.Round(2 * quintileside) & i2 <= Math.Round(3 * quintileside))
+                else if (rank > Math.Round(2 * quintileSize) & rank <= Math.Round(3 * quintileSize))
                 {
                     absoluteQuintile[sortedGroupedResultsAbsolute[i]] = 3;
                     relativeQuintile[sortedGroupedResultsRelative[i]] = 3;
                 }
-                else if (i2 > Math.Round(3 * quintileside) & i2 <= Math.Round(4 * quintileside))
+                else if (rank > Math.Round(3 * quintileSize) & rank <= Math.Round(4 * quintileSize))
                 {
                     absoluteQuintile[sortedGroupedResultsAbsolute[i]] = 4;
                     relativeQuintile[sortedGroupedResultsRelative[i]] = 4;
@@ -345,7 +345,7 @@ namespace SeltaDex.HelperLibraries
                     relativeQuintile[sortedGroupedResultsRelative[i]] = 5;
                 }
                            
-                i2++;
+                rank++;
             }
 
             

@@ -85,16 +85,16 @@ namespace SeltaDex.LCA
 
         public override bool Read(GH_IO.Serialization.GH_IReader reader)
         {
-            string serialisedPreview = "";
-            if (reader.TryGetString("Object_bin", ref serialisedPreview))
+            string objectString = "";
+            if (reader.TryGetString("Object_bin", ref objectString))
             {
-                IFormatter format1 = new BinaryFormatter { Binder = new LcaObjectBinder() };
-                MemoryStream stream1 = new MemoryStream(Convert.FromBase64String(serialisedPreview));
+                IFormatter formatter = new BinaryFormatter { Binder = new LcaObjectBinder() };
+                MemoryStream stream = new MemoryStream(Convert.FromBase64String(objectString));
 
                 try
                 {
-                    stream1.Position = 0;
-                    this.Value = (ISeltaDex)format1.Deserialize(stream1);
+                    stream.Position = 0;
+                    this.Value = (ISeltaDex)formatter.Deserialize(stream);
                 }
                 catch (Exception ex)
                 {

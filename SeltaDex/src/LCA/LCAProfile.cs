@@ -86,13 +86,13 @@ namespace SeltaDex.LCA
 
         public override string ToString()
         {
-            string t = "";
-            foreach(string has in this.AllowedUnits ?? new List<string>())
+            string allowedUnits = "";
+            foreach(string unit in this.AllowedUnits ?? new List<string>())
             {
-                t += has + ", ";
+                allowedUnits += unit + ", ";
             }
             return "LCA Profile " + "\nName: " + this.FullName
-                + "\nAllowedUnits: "  + t
+                + "\nAllowedUnits: "  + allowedUnits
                 + "\nEPD Program: " + this.EPD_Program;
         }
 

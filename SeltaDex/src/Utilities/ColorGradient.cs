@@ -44,26 +44,26 @@ namespace SeltaDex.Utilities
             highBound = Color.Empty;
             lowBound = Color.Empty;
             localParam = -1.0;
-            double kc0 = 0;
+            double segmentStart = 0;
             // Width of one segment: 3 keys give 0.5, so the key colours sit at 0, 0.5 and 1. Needs
             // at least two keys.
-            double kc1 = 1.0 / (KeyColors.Count - 1);
+            double segmentWidth = 1.0 / (KeyColors.Count - 1);
 
             for (int i = 0; i < KeyColors.Count - 1; i++)
             {
                 // Boundaries are inclusive, so a t that lands exactly on a key colour falls in the
                 // lower segment.
-                if (t >= kc0 && t <= (kc0 + kc1))
+                if (t >= segmentStart && t <= (segmentStart + segmentWidth))
                 {
-                    lowBound = (KeyColors[i]);
-                    highBound = (KeyColors[i + 1]);
+                    lowBound = KeyColors[i];
+                    highBound = KeyColors[i + 1];
                     // Rescales t into the segment, for example t = 0.6 in [0.5, 1] gives 0.2.
-                    localParam = Map(t, kc0, (kc0 + kc1), 0, 1.0);
+                    localParam = Map(t, segmentStart, (segmentStart + segmentWidth), 0, 1.0);
                     return;
                 }
                 else
                 {
-                    kc0 += kc1;
+                    segmentStart += segmentWidth;
                 }
             }
         }

@@ -52,9 +52,7 @@ namespace SeltaDex.Utilities
 
         public static void GetResources()
         {
-            var fileName = ResourceFile;
-
-            using (FileStream fs = File.Open(fileName, FileMode.Open))
+            using (FileStream fs = File.Open(ResourceFile, FileMode.Open))
             using (StreamReader sr = new StreamReader(fs))
             using (JsonReader reader = new JsonTextReader(sr))
             {
@@ -87,7 +85,6 @@ namespace SeltaDex.Utilities
             ResourceDir = Environment.ExpandEnvironmentVariables(@"%Appdata%") + @"\SeltaDex";
             ResourceFile = ResourceDir + @"\resource_dump.json";
 
-            var msg = "";
             // Only the first run copies the dump shipped next to the plug-in assembly; an existing
             // file is never overwritten here.
             if (!File.Exists(ResourceFile))
@@ -100,11 +97,11 @@ namespace SeltaDex.Utilities
                     {
                         Directory.CreateDirectory(ResourceDir);
                         Guid InfoID = new SeltaDexInfo().Id;
-                        Grasshopper.Kernel.GH_AssemblyInfo DLLaddress = Grasshopper.Instances.ComponentServer.FindAssembly(InfoID);
-                        String a = DLLaddress.Location;
-                        String b = System.IO.Path.GetDirectoryName(a);
+                        Grasshopper.Kernel.GH_AssemblyInfo assemblyInfo = Grasshopper.Instances.ComponentServer.FindAssembly(InfoID);
+                        String assemblyPath = assemblyInfo.Location;
+                        String assemblyDirectory = System.IO.Path.GetDirectoryName(assemblyPath);
 
-                        System.IO.File.Copy(b + @"\resource_dump.json", ResourceFile);
+                        System.IO.File.Copy(assemblyDirectory + @"\resource_dump.json", ResourceFile);
                     }
                     finally
                     {
@@ -120,7 +117,7 @@ namespace SeltaDex.Utilities
 
         public static void GenerateClasses()
         {
-            var l = new List<string>
+            var classes = new List<string>
             {
                "OTHER",
 "FOUNDATION",
@@ -148,7 +145,7 @@ namespace SeltaDex.Utilities
 
             // The fixed order here is the order of the dropdown, and the stored dropdown indices
             // depend on it.
-            Classes = l;
+            Classes = classes;
         }
 
         /// <summary>

@@ -29,14 +29,14 @@ namespace SeltaDex.Utilities
             // API
             try
             {
-                var appdata_dir = Environment.ExpandEnvironmentVariables(@"%Appdata%") + @"\SeltaDex\cache.bin";
+                var cacheFile = Environment.ExpandEnvironmentVariables(@"%Appdata%") + @"\SeltaDex\cache.bin";
                 ActiveUser = new User();
                 API = new Interface();
 
-                if (File.Exists(appdata_dir))
+                if (File.Exists(cacheFile))
                 {
                     // The cache is reset from the local file only when that file exists.
-                    API.ResetCache(appdata_dir);
+                    API.ResetCache(cacheFile);
                 }
             }
             catch (Exception ex)
