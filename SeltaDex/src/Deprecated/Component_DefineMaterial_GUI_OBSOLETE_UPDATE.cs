@@ -96,7 +96,6 @@ namespace SeltaDex.Deprecated
 
         void _unitsDrop__valueChanged(object sender, EventArgs e)
         {
-            MenuDropDown dr = (MenuDropDown)sender;
             setModelProps();
         }
 
@@ -155,12 +154,12 @@ namespace SeltaDex.Deprecated
             material.Units = _unitsDrop.Items[_unitsDrop.Value].name;
             
             
-            GH_Brep abr = null; Brep br = null;
-            GH_Surface gs = null; 
+            GH_Brep ghBrep = null; Brep br = null;
+            GH_Surface ghSurface = null; 
 
-            GH_Mesh gm = null; Mesh mh = null;
+            GH_Mesh ghMesh = null; Mesh mh = null;
 
-            double Area = 0;
+            double quantity = 0;
 
             IGH_GeometricGoo obj = null;
             DA.GetData(1, ref obj);
@@ -172,10 +171,10 @@ namespace SeltaDex.Deprecated
                 material.GeometryBase = obj.ScriptVariable() as GeometryBase;
                 
                 //Calculate Quantity
-                if (DA.GetData(3, ref Area))
+                if (DA.GetData(3, ref quantity))
                 {
                     //Override calculation in case explicit area input is given.
-                    material.Quantity = Area;
+                    material.Quantity = quantity;
                 }
                 else
                 {
@@ -184,33 +183,33 @@ namespace SeltaDex.Deprecated
                     {
                         // A Brep is tried first, then a surface, then a mesh; any other geometry
                         // type leaves both br and mh null and the quantity stays 0.
-                        abr = obj as GH_Brep;
-                        if (abr != null && abr.Value != null)
-                            br = abr.Value;
+                        ghBrep = obj as GH_Brep;
+                        if (ghBrep != null && ghBrep.Value != null)
+                            br = ghBrep.Value;
                         else
                         {
-                            gs = obj as GH_Surface;
-                            if (gs != null && gs.Value != null)
-                                br = gs.Value;
+                            ghSurface = obj as GH_Surface;
+                            if (ghSurface != null && ghSurface.Value != null)
+                                br = ghSurface.Value;
                             else
                             {
-                                gm = obj as GH_Mesh;
-                                if (gm != null && gm.Value != null)
-                                    mh = gm.Value;
+                                ghMesh = obj as GH_Mesh;
+                                if (ghMesh != null && ghMesh.Value != null)
+                                    mh = ghMesh.Value;
                             }
 
                         }
 
                         if (br != null)
                         {
-                            Area = AreaMassProperties.Compute(br).Area;
+                            quantity = AreaMassProperties.Compute(br).Area;
                         }
                         else if (mh != null)
                         {
-                            Area = AreaMassProperties.Compute(mh).Area;
+                            quantity = AreaMassProperties.Compute(mh).Area;
                         }
 
-                        material.Quantity = Area;
+                        material.Quantity = quantity;
                         // Thickness is only recorded for area units here; it does not change the
                         // m2 quantity.
                         if (DA.GetData(2, ref thickness_input))
@@ -223,19 +222,19 @@ namespace SeltaDex.Deprecated
                     else if (material.Units == "m3")
                     {
                         //UNITS ARE M3
-                        abr = obj as GH_Brep;
-                        if (abr != null && abr.Value != null)
-                            br = abr.Value;
+                        ghBrep = obj as GH_Brep;
+                        if (ghBrep != null && ghBrep.Value != null)
+                            br = ghBrep.Value;
                         else
                         {
-                            gs = obj as GH_Surface;
-                            if (gs != null && gs.Value != null)
-                                br = gs.Value;
+                            ghSurface = obj as GH_Surface;
+                            if (ghSurface != null && ghSurface.Value != null)
+                                br = ghSurface.Value;
                             else
                             {
-                                gm = obj as GH_Mesh;
-                                if (gm != null && gm.Value != null)
-                                    mh = gm.Value;
+                                ghMesh = obj as GH_Mesh;
+                                if (ghMesh != null && ghMesh.Value != null)
+                                    mh = ghMesh.Value;
                             }
 
                         }
@@ -246,13 +245,13 @@ namespace SeltaDex.Deprecated
                             // e.g. 12 m2 of surface times 0.2 m gives 2.4 m3.
                             if (br.IsSolid)
                             {
-                                Area = VolumeMassProperties.Compute(br).Volume;
+                                quantity = VolumeMassProperties.Compute(br).Volume;
                             }
                             else
                             {
                                 if (DA.GetData(2, ref thickness_input))
                                 {
-                                    Area = AreaMassProperties.Compute(br).Area * thickness_input;
+                                    quantity = AreaMassProperties.Compute(br).Area * thickness_input;
                                 }
                                 else
                                 {
@@ -268,13 +267,13 @@ namespace SeltaDex.Deprecated
                         {
                             if (mh.IsClosed)
                             {
-                                Area = VolumeMassProperties.Compute(mh).Volume;
+                                quantity = VolumeMassProperties.Compute(mh).Volume;
                             }
                             else
                             {
                                 if (DA.GetData(2, ref thickness_input))
                                 {
-                                    Area = AreaMassProperties.Compute(mh).Area * thickness_input;
+                                    quantity = AreaMassProperties.Compute(mh).Area * thickness_input;
                                 }
                                 else
                                 {
@@ -283,7 +282,7 @@ namespace SeltaDex.Deprecated
                             }
                         }
 
-                        material.Quantity = Area;
+                        material.Quantity = quantity;
                         
 
                     }
@@ -295,9 +294,9 @@ namespace SeltaDex.Deprecated
             
             // Read again so an explicit quantity also works without any geometry; with geometry
             // this repeats the assignment made above.
-            if (DA.GetData(3, ref Area))
+            if (DA.GetData(3, ref quantity))
             {
-                material.Quantity = Area;
+                material.Quantity = quantity;
                 if (DA.GetData(2, ref thickness_input))
                 {
                     //assign thickness

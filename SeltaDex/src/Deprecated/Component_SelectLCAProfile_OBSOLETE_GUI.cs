@@ -62,7 +62,7 @@ namespace SeltaDex.Deprecated
             mngr.RegisterUnit(unit);
 
             //~Menu 0: SELECTION OF LCA PROFILE
-            GH_ExtendableMenu EM = new GH_ExtendableMenu(0, "profile"); ;
+            GH_ExtendableMenu EM = new GH_ExtendableMenu(0, "profile");
             EM.Name = "Select Profile";
             EM.Header = "Choose LCA Profile.";
             EM.Expand();
@@ -71,10 +71,10 @@ namespace SeltaDex.Deprecated
             MP.Desciption = "Select LCA Profile.";
             MP.Name = "Choose LCA Profile.";
             //~Text field
-            MenuStaticText SI = new MenuStaticText();
-            SI.Text = "LCA Profile";
-            SI.Header = "Choose LCA Profile.";
-            MP.AddControl(SI);
+            MenuStaticText staticText = new MenuStaticText();
+            staticText.Text = "LCA Profile";
+            staticText.Header = "Choose LCA Profile.";
+            MP.AddControl(staticText);
             //~Drop-down menu
             _lcaDrop0 = new MenuDropDown(0, "dropdown1", "LCA Profile");
             _lcaDrop0.ValueChanged += this._loadDrop0__valueChanged;
@@ -87,7 +87,7 @@ namespace SeltaDex.Deprecated
             EM.AddControl(MP);
 
             //~Menu 1: SELECTION OF LCA PROFILE BY FILTERS
-            EM = new GH_ExtendableMenu(1, "filter"); ;
+            EM = new GH_ExtendableMenu(1, "filter");
             EM.Name = "Filters";
             EM.Header = "Filter LCA Profile.";
             EM.Expand();
@@ -96,10 +96,10 @@ namespace SeltaDex.Deprecated
             MP.Desciption = "Filter LCA Profiles.";
             MP.Name = "Filters";
             //~Text field
-            SI = new MenuStaticText();
-            SI.Text = "Map to";
-            SI.Header = "Filter for data domains";
-            MP.AddControl(SI);
+            staticText = new MenuStaticText();
+            staticText.Text = "Map to";
+            staticText.Header = "Filter for data domains";
+            MP.AddControl(staticText);
             //~Drop-down menu data domain
             _lcaDrop1 = new MenuDropDown(1, "dropdown1", "data domains");
             _lcaDrop1.ValueChanged += this._loadDrop__valueChanged;
@@ -109,10 +109,10 @@ namespace SeltaDex.Deprecated
             _lcaDrop1.Desciption = "";
             MP.AddControl(_lcaDrop1);
             //~Text field
-            SI = new MenuStaticText();
-            SI.Text = "Data Source";
-            SI.Header = "Filter for Data Source";
-            MP.AddControl(SI);
+            staticText = new MenuStaticText();
+            staticText.Text = "Data Source";
+            staticText.Header = "Filter for Data Source";
+            MP.AddControl(staticText);
             //Drop down data source
             _lcaDrop5 = new MenuDropDown(5, "dropdown5", "epdPrograms");
             _lcaDrop5.ValueChanged += this._loadDrop__valueChanged;
@@ -122,10 +122,10 @@ namespace SeltaDex.Deprecated
             _lcaDrop5.Desciption = "";
             MP.AddControl(_lcaDrop5);
             //~Text field
-            SI = new MenuStaticText();
-            SI.Text = "Country";
-            SI.Header = "Filter for countries";
-            MP.AddControl(SI);
+            staticText = new MenuStaticText();
+            staticText.Text = "Country";
+            staticText.Header = "Filter for countries";
+            MP.AddControl(staticText);
             //~Drop-down menu country
             _lcaDrop2 = new MenuDropDown(2, "dropdown2", "countries");
             _lcaDrop2.ValueChanged += this._loadDrop__valueChanged;
@@ -135,10 +135,10 @@ namespace SeltaDex.Deprecated
             _lcaDrop2.Desciption = "";
             MP.AddControl(_lcaDrop2);
             //~Text field
-            SI = new MenuStaticText();
-            SI.Text = "Material";
-            SI.Header = "Filter for subtypes";
-            MP.AddControl(SI);
+            staticText = new MenuStaticText();
+            staticText.Text = "Material";
+            staticText.Header = "Filter for subtypes";
+            MP.AddControl(staticText);
             //~Drop-down menu subtype
             _lcaDrop3 = new MenuDropDown(3, "dropdown3", "subtypes");
             _lcaDrop3.ValueChanged += this._loadDrop__valueChanged;
@@ -148,10 +148,10 @@ namespace SeltaDex.Deprecated
             _lcaDrop3.Desciption = "";
             MP.AddControl(_lcaDrop3);
             //~Text field
-            SI = new MenuStaticText();
-            SI.Text = "Type";
-            SI.Header = "Filter for types";
-            MP.AddControl(SI);
+            staticText = new MenuStaticText();
+            staticText.Text = "Type";
+            staticText.Header = "Filter for types";
+            MP.AddControl(staticText);
             //~Drop-down menu type
             _lcaDrop4 = new MenuDropDown(4, "dropdown4", "types");
             _lcaDrop4.ValueChanged += this._loadDrop__valueChanged;
@@ -228,7 +228,7 @@ namespace SeltaDex.Deprecated
         {
             // This order must match _dictionaries below and the _resourceNames indices used in
             // updateResources: domain, country, subtype, type, data source.
-            List<MenuDropDown> dropdownMenuComponenets = new List<MenuDropDown>() { _lcaDrop1,_lcaDrop2,_lcaDrop3, _lcaDrop4, _lcaDrop5 };
+            List<MenuDropDown> filterDropdowns = new List<MenuDropDown>() { _lcaDrop1,_lcaDrop2,_lcaDrop3, _lcaDrop4, _lcaDrop5 };
 
             _dictionaries = new List<Dictionary<string, string>>() { ResourceCollection.Domains, ResourceCollection.Countries,
                                                                     ResourceCollection.SubTypes, ResourceCollection.Types, ResourceCollection.DataSource };
@@ -240,45 +240,45 @@ namespace SeltaDex.Deprecated
                 // Every filter starts with ALL at index 0, so index 0 means no restriction and
                 // dictionary entries are offset by one.
                 names.Add("ALL");
-                dropdownMenuComponenets[i].Clear();
-                dropdownMenuComponenets[i].AddItem("ALL", "ALL");
-                foreach (var dName in _dictionaries[i])
+                filterDropdowns[i].Clear();
+                filterDropdowns[i].AddItem("ALL", "ALL");
+                foreach (var entry in _dictionaries[i])
                 {
-                    names.Add(dName.Key);
+                    names.Add(entry.Key);
                     // Items are added by dictionary value while _resourceNames stores keys, so the
                     // two lists align only by position.
-                    string temp = dName.Value.Length <= _maxMenuItemLength ? dName.Value : dName.Value.Substring(0, _maxMenuItemLength);
+                    string label = entry.Value.Length <= _maxMenuItemLength ? entry.Value : entry.Value.Substring(0, _maxMenuItemLength);
                     //adding text content with switch menu category
-                    dropdownMenuComponenets[i].AddItem(dName.Value, temp);
+                    filterDropdowns[i].AddItem(entry.Value, label);
                 }
-                dropdownMenuComponenets[i].VisibleItemCount = Math.Min(10, dropdownMenuComponenets[i].Items.Count);
+                filterDropdowns[i].VisibleItemCount = Math.Min(10, filterDropdowns[i].Items.Count);
                 _resourceNames.Add(names);
 
                 if (flag)
                 {
-                    var unitStrings = dropdownMenuComponenets[i].Items.Select(x => x.name).ToList();
-                    var lastValidUnitIndex = unitStrings.IndexOf(dropdownMenuComponenets[i].LastValidText);
+                    var itemNames = filterDropdowns[i].Items.Select(x => x.name).ToList();
+                    var lastValidIndex = itemNames.IndexOf(filterDropdowns[i].LastValidText);
                     
                     // If the saved text is not found, IndexOf returns -1 and that value is kept,
                     // since Math.Min only caps the upper end.
-                    dropdownMenuComponenets[i].Value = Math.Min(dropdownMenuComponenets[i].Items.Count ,lastValidUnitIndex);
+                    filterDropdowns[i].Value = Math.Min(filterDropdowns[i].Items.Count ,lastValidIndex);
                 }
                 else
                 {
                     //Default dropdowns to better fit
-                    if (i == 3 && (dropdownMenuComponenets[i].LastValidText != ""))
+                    if (i == 3 && (filterDropdowns[i].LastValidText != ""))
                     {
                         // Looks up "generic" among the keys; when absent IndexOf gives -1 and that
                         // index is assigned.
-                        dropdownMenuComponenets[i].Value = _resourceNames[i].IndexOf("generic");
+                        filterDropdowns[i].Value = _resourceNames[i].IndexOf("generic");
                     }
-                    else if (i==0 && (dropdownMenuComponenets[i].LastValidText != ""))
+                    else if (i==0 && (filterDropdowns[i].LastValidText != ""))
                     {
-                        dropdownMenuComponenets[i].Value = _resourceNames[i].IndexOf("CML");
+                        filterDropdowns[i].Value = _resourceNames[i].IndexOf("CML");
                     }
                     else
                     {
-                        dropdownMenuComponenets[i].Value = 0;
+                        filterDropdowns[i].Value = 0;
                     }
                     
                 }
@@ -300,10 +300,10 @@ namespace SeltaDex.Deprecated
             }
             if (_resources.Count > 0)
             {
-                foreach (string temp in _resources.Select(x => x.FullName).Take(_max_resources_in_dropdown))
+                foreach (string fullName in _resources.Select(x => x.FullName).Take(_max_resources_in_dropdown))
                 {
-                    String temp2 = temp.Length <= _maxMenuItemLength ? temp : temp.Substring(0, _maxMenuItemLength);
-                    _lcaDrop0.AddItem(temp, temp2);
+                    String label = fullName.Length <= _maxMenuItemLength ? fullName : fullName.Substring(0, _maxMenuItemLength);
+                    _lcaDrop0.AddItem(fullName, label);
                 }
                 // Uses the full match count, not the capped item count, so it can exceed the 100
                 // items listed.
@@ -316,16 +316,16 @@ namespace SeltaDex.Deprecated
             }
             if (flag)
             {
-                var unitStrings = _lcaDrop0.Items.Select(x => x.name).ToList();
+                var itemNames = _lcaDrop0.Items.Select(x => x.name).ToList();
                 // Matches the whole saved name; with no saved name the first profile is kept.
-                var lastValidUnitIndex = last_text == "" ? 0 : unitStrings.IndexOf(last_text);
-                if(lastValidUnitIndex < 0)
+                var lastValidIndex = last_text == "" ? 0 : itemNames.IndexOf(last_text);
+                if(lastValidIndex < 0)
                 {
                     msg = "LCA Profile dropdown menu reset to default. Saved resource was not found in the database.";
-                    lastValidUnitIndex = 0;
+                    lastValidIndex = 0;
                 }
                
-                _lcaDrop0.Value = lastValidUnitIndex;
+                _lcaDrop0.Value = lastValidIndex;
             }
 
         }

@@ -213,8 +213,8 @@ namespace SeltaDex.GUI
         #region Even handlers
         private void _loadDrop__valueChanged(object sender, EventArgs e)
         {
-            var item = (MenuDropDown)sender;
-            item.Desciption = item.Items[item.Value].name;
+            var dropdown = (MenuDropDown)sender;
+            dropdown.Desciption = dropdown.Items[dropdown.Value].name;
             // A filter change clears the flag, so updateResources does not try to restore the
             // previous profile by its saved id.
             this.flag = false;
@@ -253,56 +253,56 @@ namespace SeltaDex.GUI
             // The order of these two lists must match: index j of the dropdown list pairs with
             // index j of the dictionaries. The data-source dropdown sits last here, although its
             // control index is 5.
-            List<MenuDropDown> mnu = new List<MenuDropDown> { _lcaDrop1, _lcaDrop2, _lcaDrop3, _lcaDrop4, _lcaDrop5 };
+            List<MenuDropDown> filterDropdowns = new List<MenuDropDown> { _lcaDrop1, _lcaDrop2, _lcaDrop3, _lcaDrop4, _lcaDrop5 };
             _dictionaries = new List<Dictionary<string, string>> { ResourceCollection.Domains, ResourceCollection.Countries, ResourceCollection.SubTypes, ResourceCollection.Types, ResourceCollection.DataSource };
             _resourceNames = new List<List<string>>();
             for (int j = 0; j < 5; j++)
             {
-                List<string> _res = new List<string>();
+                List<string> names = new List<string>();
                 // "ALL" is added at position 0 in both the key list and the dropdown, so a
                 // dropdown Value can be used directly as an index into _resourceNames[j].
-                _res.Add("ALL");
-                mnu[j].Clear();
-                mnu[j].AddItem("ALL", "ALL");
-                foreach (var item in _dictionaries[j])
+                names.Add("ALL");
+                filterDropdowns[j].Clear();
+                filterDropdowns[j].AddItem("ALL", "ALL");
+                foreach (var entry in _dictionaries[j])
                 {
-                    _res.Add(item.Key);
+                    names.Add(entry.Key);
                     // Labels are cut to 20 characters. A 25-character name keeps its first 20
                     // characters; the full value is kept as the item's name.
-                    string txt = (item.Value.Length <= _maxMenuItemLength) ? item.Value : item.Value.Substring(0, _maxMenuItemLength);
-                    mnu[j].AddItem(item.Value, txt);
+                    string label = (entry.Value.Length <= _maxMenuItemLength) ? entry.Value : entry.Value.Substring(0, _maxMenuItemLength);
+                    filterDropdowns[j].AddItem(entry.Value, label);
                 }
 
                 // Shows at most 10 rows at a time. For example, 3 entries plus "ALL" gives 4 rows.
-                mnu[j].VisibleItemCount = Math.Min(10, mnu[j].Items.Count);
-                _resourceNames.Add(_res);
+                filterDropdowns[j].VisibleItemCount = Math.Min(10, filterDropdowns[j].Items.Count);
+                _resourceNames.Add(names);
 
                 // While restoring, each filter is reselected by matching its last valid text
                 // against the rebuilt item names.
                 if (flag)
                 {
-                    var txt = mnu[j].Items.Select(x => x.name).ToList();
-                    var idx = txt.IndexOf(mnu[j].LastValidText);
-                    mnu[j].Value = Math.Min(mnu[j].Items.Count, idx);
+                    var itemNames = filterDropdowns[j].Items.Select(x => x.name).ToList();
+                    var idx = itemNames.IndexOf(filterDropdowns[j].LastValidText);
+                    filterDropdowns[j].Value = Math.Min(filterDropdowns[j].Items.Count, idx);
                 } else
                 {
                     // Set defaults only for types and domains, e.g. "generic" and "CML".
                     // Not done when flag is true.
-                    if (j == 3 && mnu[j].LastValidText != "")
+                    if (j == 3 && filterDropdowns[j].LastValidText != "")
                     {
                         // Index 3 is the types dictionary. Its default is the position of the key
                         // "generic" in the key list.
-                        mnu[j].Value = _resourceNames[j].IndexOf("generic");
+                        filterDropdowns[j].Value = _resourceNames[j].IndexOf("generic");
                     }
-                    else if (j == 0 && mnu[j].LastValidText != "")
+                    else if (j == 0 && filterDropdowns[j].LastValidText != "")
                     {
                         // Index 0 is the domains dictionary. Its default is the position of the
                         // key "CML".
-                        mnu[j].Value = _resourceNames[j].IndexOf("CML");
+                        filterDropdowns[j].Value = _resourceNames[j].IndexOf("CML");
                     }
                     else
                     {
-                        mnu[j].Value = 0;
+                        filterDropdowns[j].Value = 0;
                     }
                 }
             }
@@ -330,13 +330,13 @@ namespace SeltaDex.GUI
             {
                 // At most 100 profiles are listed. Item j of the dropdown is always _resources[j],
                 // so the dropdown Value can index _resources directly in SolveInstance.
-                var nm = Math.Min(_max_resources_in_dropdown, _resources.Count);
-                for (int j = 0; j < nm; j++)
+                var itemCount = Math.Min(_max_resources_in_dropdown, _resources.Count);
+                for (int j = 0; j < itemCount; j++)
                 {
-                    string txt = _resources[j].FullName;
-                    string nf = _resources[j].Id;
-                    string txt2 = (txt.Length <= _maxMenuItemLength) ? txt : txt.Substring(0, _maxMenuItemLength);
-                    _lcaDrop0.AddItem(txt, txt2, nf);
+                    string fullName = _resources[j].FullName;
+                    string profileId = _resources[j].Id;
+                    string label = (fullName.Length <= _maxMenuItemLength) ? fullName : fullName.Substring(0, _maxMenuItemLength);
+                    _lcaDrop0.AddItem(fullName, label, profileId);
                 }
                 _lcaDrop0.VisibleItemCount = Math.Min(10, _resources.Count);
                 // The description shows the full name of the first item until a selection is made.
@@ -402,18 +402,18 @@ namespace SeltaDex.GUI
             // clears the flag first.
             this.flag = true;
 
-            LCAProfile _profile = new LCAProfile();
+            LCAProfile profile;
             // With no matching profiles the component returns without setting any output.
             if (_resources.Count > 0)
             {
-                _profile = _resources[_lcaDrop0.Value];
+                profile = _resources[_lcaDrop0.Value];
             } else
             { 
-                _profile = null;
+                profile = null;
                 return;
             }
 
-            DA.SetData(0, _profile);
+            DA.SetData(0, profile);
         }
         #endregion
 

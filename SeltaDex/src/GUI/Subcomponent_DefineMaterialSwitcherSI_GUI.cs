@@ -148,12 +148,12 @@ namespace SeltaDex.GUI
                 // A Brep is tried first, then a surface, then a mesh.
                 Brep br = null;
                 Mesh mh = null;
-                if (obj is GH_Brep abr && abr.Value != null)
-                    br = abr.Value;
-                else if (obj is GH_Surface gs && gs.Value != null)
-                    br = gs.Value;
-                else if (obj is GH_Mesh gm && gm.Value != null)
-                    mh = gm.Value;
+                if (obj is GH_Brep ghBrep && ghBrep.Value != null)
+                    br = ghBrep.Value;
+                else if (obj is GH_Surface ghSurface && ghSurface.Value != null)
+                    br = ghSurface.Value;
+                else if (obj is GH_Mesh ghMesh && ghMesh.Value != null)
+                    mh = ghMesh.Value;
                 material.GeometryBase = (GeometryBase)br ?? mh;
 
                 if (!hasQuantity)

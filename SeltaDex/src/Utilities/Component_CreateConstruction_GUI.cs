@@ -19,7 +19,7 @@ namespace SeltaDex.Utilities
     {
         private MenuDropDown _classDrop;
         private int _menuLastValue;
-        private int _maxMenuItemLength = 10;
+        private int _maxVisibleItemCount = 10;
 
         public Component_CreateConstruction_GUI()
           : base("Create Construction", "Construction",
@@ -53,10 +53,10 @@ namespace SeltaDex.Utilities
             mngr.RegisterUnit(unit);
 
             //Class
-            var concreteMenu = new GH_ExtendableMenu(0, "class");
-            concreteMenu.Name = "Class";  // Title in the Context menu
-            concreteMenu.Header = "Class."; // Tool tip
-            concreteMenu.Expand();
+            var classMenu = new GH_ExtendableMenu(0, "class");
+            classMenu.Name = "Class";  // Title in the Context menu
+            classMenu.Header = "Class."; // Tool tip
+            classMenu.Expand();
 
             var panel = new MenuPanel(0, "Class");
             panel.ShowToolTip = true;
@@ -72,8 +72,8 @@ namespace SeltaDex.Utilities
             _classDrop.Name = "Class";  // Title in the Context menu
 
             panel.AddControl(_classDrop);
-            concreteMenu.AddControl(panel);
-            unit.AddMenu(concreteMenu);
+            classMenu.AddControl(panel);
+            unit.AddMenu(classMenu);
 
             //Speciffic Class
             var explMenu = new GH_ExtendableMenu(1, "Expl");
@@ -99,7 +99,6 @@ namespace SeltaDex.Utilities
 
         private void _loadDrop__valueChanged(object sender, EventArgs e)
         {
-            MenuDropDown dropDown = (MenuDropDown)sender;
             setModelProps();
         }
 
@@ -130,7 +129,7 @@ namespace SeltaDex.Utilities
                 }
             }
             // Shows at most 10 rows at once; the dropdown scrolls for longer lists.
-            _classDrop.VisibleItemCount = Math.Min(_maxMenuItemLength, _classDrop.Items.Count);
+            _classDrop.VisibleItemCount = Math.Min(_maxVisibleItemCount, _classDrop.Items.Count);
 
         }
 
@@ -221,11 +220,11 @@ namespace SeltaDex.Utilities
             DA.GetData<bool>(2, ref group);
 
             // Assign values
-            var set_constructions = new List<Construction>();
+            var constructions = new List<Construction>();
             if (group)
             {
                 // Grouped: one construction holds every material and shares the class and comment.
-                set_constructions.Add(new Construction(materials) { Class = class_, Comment = comment });
+                constructions.Add(new Construction(materials) { Class = class_, Comment = comment });
             }
             else
             {
@@ -233,12 +232,12 @@ namespace SeltaDex.Utilities
                 {
                     // Ungrouped: each material becomes its own construction with the same class
                     // and comment.
-                    set_constructions.Add(new Construction(new List<Material>() { material }) { Class = class_, Comment = comment });
+                    constructions.Add(new Construction(new List<Material>() { material }) { Class = class_, Comment = comment });
                 }
             }
 
             // Output values
-            DA.SetDataList(0, set_constructions);
+            DA.SetDataList(0, constructions);
         }
         protected override Bitmap Icon => Properties.Resources.CreateConstruction;
         public override Guid ComponentGuid => new Guid("fadf4851-2800-4e43-bd96-b2a3d399e63b");
