@@ -162,8 +162,8 @@ namespace SeltaDex.Deprecated
 
         protected override void RegisterEvaluationUnits(EvaluationUnitManager mngr)
         {
-            EvaluationUnit unit_device = new EvaluationUnit("ModelView", "View", "Model View Options.", null);
-            mngr.RegisterUnit(unit_device);
+            EvaluationUnit modelView_unit = new EvaluationUnit("ModelView", "View", "Model View Options.", null);
+            mngr.RegisterUnit(modelView_unit);
 
             //Tags Menu
             GH_ExtendableMenu menu_tags = new GH_ExtendableMenu(0, "tags") { Name = "Tags", Header = "" };
@@ -224,7 +224,7 @@ namespace SeltaDex.Deprecated
             _groupingcheck.Header = "have fun ticking the boxes";
 
             menu_tags.AddControl(panel_tags);
-            unit_device.AddMenu(menu_tags);
+            modelView_unit.AddMenu(menu_tags);
 
 
 
@@ -259,7 +259,7 @@ namespace SeltaDex.Deprecated
             menu_filters.AddControl(panel_filter);
 
             // register menu in unit
-            unit_device.AddMenu(menu_filters);
+            modelView_unit.AddMenu(menu_filters);
 
 
             // Color Menu
@@ -320,7 +320,7 @@ namespace SeltaDex.Deprecated
             menu_color.AddControl(panel_colors);
 
             // register menu in unit
-            unit_device.AddMenu(menu_color);
+            modelView_unit.AddMenu(menu_color);
         }
         private void _groupCheck__valueChanged(object sender, EventArgs e)
         {
@@ -375,9 +375,9 @@ namespace SeltaDex.Deprecated
             _dropDown_material.Clear();
             _dropDown_material.AddItem("ALL", "ALL");
 
-            var uniqueElements = _element_FullNames.Values.SelectMany(v => v).ToList();
+            var allMaterialNames = _element_FullNames.Values.SelectMany(v => v).ToList();
 
-            foreach (string element in uniqueElements)
+            foreach (string element in allMaterialNames)
             {
                 string display_name = element.Length <= MAXIMUM_MENU_ITEM_LENGTH ? element :
                     element.Substring(0, MAXIMUM_MENU_ITEM_LENGTH);
@@ -392,8 +392,8 @@ namespace SeltaDex.Deprecated
 
             if (_dropDown_material.Items.Count > dropDown_material_tempValue)
             {
-                List<string> classNames = _dropDown_material.Items.Select(x => x.name).ToList();
-                int value = classNames.IndexOf(activeMenuEntry);
+                List<string> names = _dropDown_material.Items.Select(x => x.name).ToList();
+                int value = names.IndexOf(activeMenuEntry);
                 _dropDown_material.Value = value;
             }
         }
@@ -477,11 +477,10 @@ namespace SeltaDex.Deprecated
             // Stored so UpdateDropDownMaterial can compare against the item count after a rebuild.
             dropDown_material_tempValue = menu.Value;
 
-            List<string> uniqueElementKeys = new List<string>();
-            uniqueElementKeys = _element_FullNames.Values.SelectMany(v => v).ToList();
+            List<string> allMaterialNames = _element_FullNames.Values.SelectMany(v => v).ToList();
             // The material filter is the first full name equal to the selected item's name. Find
             // returns null if nothing matches.
-            _activeMaterialFilter = uniqueElementKeys.Find(str => str.Equals(menu.Items[menu.Value].name));
+            _activeMaterialFilter = allMaterialNames.Find(str => str.Equals(menu.Items[menu.Value].name));
             menu.Desciption = _activeMaterialFilter;
 
             #region Update Component
@@ -516,7 +515,7 @@ namespace SeltaDex.Deprecated
             #endregion
 
             //GET COLOR LIST HERE
-            List<Color> _colorList = new List<Color>();
+            List<Color> customCols = new List<Color>();
 
             GH_Structure<GH_SeltaDex> input_components;
             // No input or an empty tree clears all cached state, so nothing stale is drawn or
@@ -565,12 +564,12 @@ namespace SeltaDex.Deprecated
                 // anything is cleared or output. The previous display remains.
                 if (!_lca_components.Any(x => x.ResultAbsolute > 0)) { return; }
 
-                DA.GetDataList(1, _colorList);
+                DA.GetDataList(1, customCols);
 
                 // COLORS
-                if (_colorList.Count > 2)
+                if (customCols.Count > 2)
                 {
-                    _gradient = new ColorGradient(_colorList);
+                    _gradient = new ColorGradient(customCols);
                 }
                 else
                 {
@@ -707,8 +706,8 @@ namespace SeltaDex.Deprecated
                 //CLASS
                 if (_dropDown_class.Value != 0 && _dropDown_material.Value == 0)
                 {
-                    string _class = _lca_components[i].Class;
-                    if (_class == _activeClassFilter)
+                    string currentElementClass = _lca_components[i].Class;
+                    if (currentElementClass == _activeClassFilter)
                     {
                         _component_drawActivity[i] = true;
                     }
@@ -721,8 +720,8 @@ namespace SeltaDex.Deprecated
                 //MATERIAL
                 if (_dropDown_class.Value == 0 && _dropDown_material.Value != 0)
                 {
-                    List<string> element_FullNames = _element_FullNames[_lca_components[i].Id];
-                    if (element_FullNames.Exists(s => s.Equals(_activeMaterialFilter)))
+                    List<string> currentMaterialNames = _element_FullNames[_lca_components[i].Id];
+                    if (currentMaterialNames.Exists(s => s.Equals(_activeMaterialFilter)))
                     {
                         _component_drawActivity[i] = true;
                     }
@@ -735,10 +734,10 @@ namespace SeltaDex.Deprecated
                 //CLASS & MATERIAL
                 if (_dropDown_class.Value != 0 && _dropDown_material.Value != 0)
                 {
-                    string _class = _lca_components[i].Class;
-                    List<string> element_FullNames = _element_FullNames[_lca_components[i].Id];
+                    string currentElementClass = _lca_components[i].Class;
+                    List<string> currentMaterialNames = _element_FullNames[_lca_components[i].Id];
 
-                    if (_class == _activeClassFilter && element_FullNames.Exists(s => s.Equals(_activeMaterialFilter)))
+                    if (currentElementClass == _activeClassFilter && currentMaterialNames.Exists(s => s.Equals(_activeMaterialFilter)))
                     {
                         _component_drawActivity[i] = true;
                     }
@@ -907,20 +906,20 @@ namespace SeltaDex.Deprecated
                 // The slider percentages become absolute bounds inside the data range. For
                 // example, with a range of 0..200 and sliders at 25 and 75, the bounds are
                 // 50..150.
-                double lowBound = _lowBoundScale != 0 || _highBoundScale != 100 ? Map(_lowBoundScale, 0, 100, _lowBound, _highBound) : _lowBound;
-                double highBound = _lowBoundScale != 0 || _highBoundScale != 100 ? Map(_highBoundScale, 0, 100, _lowBound, _highBound) : _highBound;
+                double lowScale = _lowBoundScale != 0 || _highBoundScale != 100 ? Map(_lowBoundScale, 0, 100, _lowBound, _highBound) : _lowBound;
+                double highScale = _lowBoundScale != 0 || _highBoundScale != 100 ? Map(_highBoundScale, 0, 100, _lowBound, _highBound) : _highBound;
 
                 // ajust the display value
-                value = Map(value, _lowBound, _highBound, lowBound, highBound);
+                value = Map(value, _lowBound, _highBound, lowScale, highScale);
 
                 // adjust color sample
                 double colorSample = Map(value, _lowBound, _highBound, 0, 1);
                 // Map is not clamped here, so this parameter can fall outside 0..1 when the
                 // sliders narrow the range.
-                Color id_col = _gradient.QueryColorAtNormalizedParameter(colorSample);
+                Color col = _gradient.QueryColorAtNormalizedParameter(colorSample);
 
                 // This indexes _component_drawActivity with the geometry-list index.
-                _display_colors.Add(_component_drawActivity[i] ? id_col : _col_inactive);
+                _display_colors.Add(_component_drawActivity[i] ? col : _col_inactive);
             }
         }
 
@@ -1077,16 +1076,14 @@ namespace SeltaDex.Deprecated
                     Point3d p0 = Point3d.Add(centerpoint, moveVectorToCamera);
                     Point3d p1 = Point3d.Add(p0, moveVectorText);
 
-                    var Line1 = new GH_Line(new Line(centerpoint, p0));
-                    var Line2 = new GH_Line(new Line(p0, p1));
+                    Line lineOne = new Line(centerpoint, p0);
+                    Line lineTwo = new Line(p0, p1);
 
-                    args.Display.DrawLine(Line1.Value, Color.Black);
-                    args.Display.DrawLine(Line2.Value, Color.Black);
+                    args.Display.DrawLine(lineOne, Color.Black);
+                    args.Display.DrawLine(lineTwo, Color.Black);
 
                     //display point
-                    GH_Point dummmieDummiePoint = new GH_Point(centerpoint);
-
-                    args.Display.DrawPoint(dummmieDummiePoint.Value, PointStyle.Circle, 2, Color.Black);
+                    args.Display.DrawPoint(centerpoint, PointStyle.Circle, 2, Color.Black);
 
 
                     //Create Plane
@@ -1111,7 +1108,7 @@ namespace SeltaDex.Deprecated
         /// </summary>
         public Point3d Centerpoint(Rhino.Geometry.Brep brep)
         {
-            Point3d centerpoint = new Point3d(0, 0, 0);
+            Point3d centerpoint = Point3d.Origin;
 
             for (int i = 0; i < brep.Vertices.Count; i++)
             {
@@ -1138,7 +1135,7 @@ namespace SeltaDex.Deprecated
                 attr.ObjectColor = _display_colors[i];
 
                 // If no branch matches, nothing is added to obj_ids.
-                Guid id = new Guid();
+                Guid id = Guid.Empty;
 
                 if (_component_geometry[i] is null) continue;
                 if (_component_geometry[i] is GH_Brep goo_brep && goo_brep.Value != null)

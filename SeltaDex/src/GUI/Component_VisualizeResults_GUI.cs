@@ -238,15 +238,15 @@ namespace SeltaDex.GUI
             render_mnu.Header = "";
             render_mnu.Expand();
 
-            MenuPanel filter_sld_pnl = new MenuPanel(1, "filter");
-            filter_sld_pnl.ShowToolTip = true;
-            filter_sld_pnl.Desciption = "Select render filters.";
-            filter_sld_pnl.Name = "Filter.";
+            MenuPanel filter_pnl = new MenuPanel(1, "filter");
+            filter_pnl.ShowToolTip = true;
+            filter_pnl.Desciption = "Select render filters.";
+            filter_pnl.Name = "Filter.";
 
             MenuStaticText txtFilter = new MenuStaticText();
             txtFilter.Text = "Filter";
             txtFilter.Header = "Choose a filter.";
-            filter_sld_pnl.AddControl(txtFilter);
+            filter_pnl.AddControl(txtFilter);
 
             ////////////////////// Select Class //////////////////////
             _dropDown_class = new MenuDropDown(0, "dropDown_class", "class");
@@ -255,14 +255,14 @@ namespace SeltaDex.GUI
             _dropDown_class.ShowToolTip = true;
             _dropDown_class.Name = "Class";
             _dropDown_class.Desciption = "";
-            filter_sld_pnl.AddControl(_dropDown_class);
+            filter_pnl.AddControl(_dropDown_class);
 
             ///////////////////// Select Material /////////////////////
 
             MenuStaticText txtMaterial = new MenuStaticText();
             txtMaterial.Text = "Material";
             txtMaterial.Header = "Filter for material";
-            filter_sld_pnl.AddControl(txtMaterial);
+            filter_pnl.AddControl(txtMaterial);
 
             _dropDown_material = new MenuDropDown(1, "dropDown_material", "material");
             _dropDown_material.ValueChanged += new ValueChangeEventHandler(_materialDrop__valueChanged);
@@ -270,9 +270,9 @@ namespace SeltaDex.GUI
             _dropDown_material.ShowToolTip = true;
             _dropDown_material.Name = "Material";
             _dropDown_material.Desciption = "";
-            filter_sld_pnl.AddControl(_dropDown_material);
+            filter_pnl.AddControl(_dropDown_material);
 
-            render_mnu.AddControl(filter_sld_pnl);
+            render_mnu.AddControl(filter_pnl);
 
             modelView_unit.AddMenu(render_mnu);
 
@@ -281,10 +281,10 @@ namespace SeltaDex.GUI
             render_mnu_color.Name = "Render Colors";
             render_mnu_color.Header = "Choose a color scheme.";
             render_mnu_color.Expand();
-            MenuPanel filter_ctrl_pnl = new MenuPanel(2, "colors");
-            filter_ctrl_pnl.ShowToolTip = true;
-            filter_ctrl_pnl.Desciption = "Select render color scheme.";
-            filter_ctrl_pnl.Name = "Colors";
+            MenuPanel color_pnl = new MenuPanel(2, "colors");
+            color_pnl.ShowToolTip = true;
+            color_pnl.Desciption = "Select render color scheme.";
+            color_pnl.Name = "Colors";
 
             MenuStaticText lowerText = new MenuStaticText();
             lowerText.Text = "Lower Result Bound";
@@ -297,8 +297,8 @@ namespace SeltaDex.GUI
 
             _slider_lowBound.ValueChanged += new ValueChangeEventHandler(_lowBoundSlider__valueChanged);
 
-            filter_ctrl_pnl.AddControl(lowerText);
-            filter_ctrl_pnl.AddControl(_slider_lowBound);
+            color_pnl.AddControl(lowerText);
+            color_pnl.AddControl(_slider_lowBound);
 
             MenuStaticText upperText = new MenuStaticText();
             upperText.Text = "Upper Result Bound";
@@ -310,8 +310,8 @@ namespace SeltaDex.GUI
 
             _slider_highBound.ValueChanged += new ValueChangeEventHandler(_highBoundSlider__valueChanged);
 
-            filter_ctrl_pnl.AddControl(upperText);
-            filter_ctrl_pnl.AddControl(_slider_highBound);
+            color_pnl.AddControl(upperText);
+            color_pnl.AddControl(_slider_highBound);
 
             _colorSchemeGrp = new MenuRadioButtonGroup(1, "radiogrp_color");
             _colorSchemeGrp.Direction = MenuRadioButtonGroup.LayoutDirection.Vertical;
@@ -350,9 +350,9 @@ namespace SeltaDex.GUI
             _colorSchemeGrp.AddButton(radio_quintileIntensColor);
             _colorSchemeGrp.AddButton(radio_QuintileAbsColor);
 
-            filter_ctrl_pnl.AddControl(_colorSchemeGrp);
+            color_pnl.AddControl(_colorSchemeGrp);
 
-            render_mnu_color.AddControl(filter_ctrl_pnl);
+            render_mnu_color.AddControl(color_pnl);
 
             modelView_unit.AddMenu(render_mnu_color);
         }
@@ -374,15 +374,15 @@ namespace SeltaDex.GUI
             string lastname = _dropDown_class.LastValidText;
             _dropDown_class.Clear();
             _dropDown_class.AddItem("ALL", "ALL");
-            foreach (string element in _component_classes)
+            foreach (string className in _component_classes)
             {
                 // Items are cut to 20 characters, and a truncated name already in the list is not
                 // added again.
-                string displayName = element.Length <= MAXIMUM_MENU_ITEM_LENGTH ? element : element.Substring(0, MAXIMUM_MENU_ITEM_LENGTH);
+                string displayName = className.Length <= MAXIMUM_MENU_ITEM_LENGTH ? className : className.Substring(0, MAXIMUM_MENU_ITEM_LENGTH);
 
                 if (!_dropDown_class.Items.Exists(item => item.content == displayName))
                 {
-                    _dropDown_class.AddItem(element, displayName);
+                    _dropDown_class.AddItem(className, displayName);
                 }
             }
 
@@ -478,8 +478,7 @@ namespace SeltaDex.GUI
             MenuDropDown menu = (MenuDropDown)sender;
             _dropDown_material_tempValue = menu.Value;
 
-            List<string> allMaterialNames = new List<string>();
-            allMaterialNames = _element_FullNames.Values.SelectMany(v => v).ToList();
+            List<string> allMaterialNames = _element_FullNames.Values.SelectMany(v => v).ToList();
             // The selected name is matched against the full material names of every construction;
             // the first equal one becomes the active filter.
             _activeMaterialFilter = allMaterialNames.Find(str => str.Equals(menu.Items[menu.Value].name));
@@ -516,7 +515,7 @@ namespace SeltaDex.GUI
             // input data
             List<Color> customCols = new List<Color>();
 
-            GH_Structure<GH_SeltaDex> lcaInput = new GH_Structure<GH_SeltaDex>();
+            GH_Structure<GH_SeltaDex> lcaInput;
 
             // No input, or an empty tree: all cached per-part data is cleared so that the preview
             // draws nothing. The output is not set in this case.
@@ -1047,7 +1046,7 @@ namespace SeltaDex.GUI
                 // Collects the class-total tags whose class has at least one visible part, in the
                 // same order as their points are placed.
                 List<string> dicTags = new List<string>();
-                int tempIndex = 0;
+                int removedCount = 0;
 
                 for (int i = 0; i < _component_geometry.Count; i++)
                 {
@@ -1062,8 +1061,8 @@ namespace SeltaDex.GUI
                             // index is offset by the number already removed. For example, if parts
                             // 1 and 3 are hidden, part 3's tag sits at 3 - 1 = 2 when it is
                             // removed.
-                            _displayTags.RemoveAt(i - tempIndex);
-                            tempIndex += 1;
+                            _displayTags.RemoveAt(i - removedCount);
+                            removedCount += 1;
                         }
 
                         continue;
@@ -1184,14 +1183,13 @@ namespace SeltaDex.GUI
                     Point3d vertEndPt = Point3d.Add(point3Ds[i], VertDir);
                     Point3d horiEndPt = Point3d.Add(vertEndPt, HoriDir);
 
-                    GH_Line lineOne = new GH_Line(new Line(point3Ds[i], vertEndPt));
-                    GH_Line lineTwo = new GH_Line(new Line(vertEndPt, horiEndPt));
+                    Line lineOne = new Line(point3Ds[i], vertEndPt);
+                    Line lineTwo = new Line(vertEndPt, horiEndPt);
 
-                    args.Display.DrawLine(lineOne.Value, Color.Black);
-                    args.Display.DrawLine(lineTwo.Value, Color.Black);
+                    args.Display.DrawLine(lineOne, Color.Black);
+                    args.Display.DrawLine(lineTwo, Color.Black);
 
-                    GH_Point pt = new GH_Point(point3Ds[i]);
-                    args.Display.DrawPoint(pt.Value, PointStyle.ActivePoint, 2, Color.Black);
+                    args.Display.DrawPoint(point3Ds[i], PointStyle.ActivePoint, 2, Color.Black);
 
                     frame.Origin = horiEndPt;
                     args.Display.Draw3dText(_displayTags[i], Color.Black, frame, _tagsDisplayScale, "Arial", false, false, TextHorizontalAlignment.Left, TextVerticalAlignment.Middle);
@@ -1214,8 +1212,7 @@ namespace SeltaDex.GUI
         /// </summary>
         public Point3d Centerpoint(Brep brep)
         {
-            Point3d v;
-            v = new Point3d(0, 0, 0);
+            Point3d v = Point3d.Origin;
 
             for (int i = 0; i < brep.Vertices.Count; ++i)
             {
@@ -1230,8 +1227,7 @@ namespace SeltaDex.GUI
         /// </summary>
         public Point3d Centerpoint(Mesh mesh)
         {
-            Point3d v;
-            v = new Point3d(0, 0, 0);
+            Point3d v = Point3d.Origin;
             foreach (Point3f vert in mesh.Vertices)
             {
                 v += new Point3d(vert.X, vert.Y, vert.Z) / mesh.Vertices.Count;
@@ -1254,7 +1250,7 @@ namespace SeltaDex.GUI
                 attr.ObjectColor = _display_colors[i];
                 // The id stays empty when the geometry type is not one of the three that are
                 // added, and such a part adds no id.
-                Guid id = new Guid();
+                Guid id = Guid.Empty;
                 var geo = _component_geometry[i];
 
                 if (geo == null)
