@@ -209,8 +209,7 @@ namespace SeltaDex
             }
             // GetResponse throws a WebException for many non-success statuses, so callers have to
             // catch exceptions as well as check StatusCode.
-            HttpWebResponse response = request.GetResponse() as HttpWebResponse;
-            return response;
+            return request.GetResponse() as HttpWebResponse;
         }
 
         /// <summary>
@@ -222,7 +221,6 @@ namespace SeltaDex
             // Set up variables
             Stream formDataStream = new MemoryStream();
             bool needsCLRF = false;
-            string formitem;
 
             foreach (KeyValuePair<string, object> param in postParameters)
             {
@@ -310,7 +308,6 @@ namespace SeltaDex
                 HttpWebResponse response = MultipartFormDataPost(upload_url, userAgent, postParameters);
 
                 // Get response
-                Uri responseUri = response.ResponseUri;
                 StreamReader responseReader = new StreamReader(response.GetResponseStream());
 
                 Debug.Write(response.StatusCode);

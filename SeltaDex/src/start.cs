@@ -25,16 +25,10 @@ namespace SeltaDex
         private List<teklaMaterialExportInfo> teklaMaterialList = new List<teklaMaterialExportInfo>();
         private List<string> objectList = new List<string>();
         private List<ModelObject.ModelObjectEnum> objectTypeList = new List<ModelObject.ModelObjectEnum>();
-        /// <summary>
-        /// Rebar volumes come from pi·r²·L in mm³. For size "20" and length 3000: r = 10, giving
-        /// about 942478 mm³, which is 0.000942 m³ after the division by 10^9.
-        /// </summary>
-        private double pi = 3.141592653589793;
 
         public void run()
         {
             int count = 0;
-            int ObjectsCount = 0;
 
             // objectTypeList is filled in this order: beams, plates, surface treatments, rebar
             // types, then BREP. Rows are written in the same order.
@@ -48,18 +42,17 @@ namespace SeltaDex
             {
                
                 //Objekte abfragen 
-                foreach (ModelObject.ModelObjectEnum obj in objectTypeList)
+                foreach (ModelObject.ModelObjectEnum objectType in objectTypeList)
                 {
-                    ObjectsCount++;
                     // Runs a separate query for each type. An exception from any object aborts the
                     // whole run before any file is written.
-                    ModelObjectEnumerator myEnumerator = TeklaModel.GetModelObjectSelector().GetAllObjectsWithType(obj);
+                    ModelObjectEnumerator myEnumerator = TeklaModel.GetModelObjectSelector().GetAllObjectsWithType(objectType);
                     foreach (ModelObject modelObject in myEnumerator)
                     {
                         
                             if (modelObject != null)
                             {
-                                getMaterialInfoNew(modelObject, obj.ToString());
+                                getMaterialInfoNew(modelObject, objectType.ToString());
                                 // count is never reset, so the printed "Anzahl" is a running total
                                 // across types.
                                 count = count + 1;
@@ -69,7 +62,7 @@ namespace SeltaDex
                         
                     }
                     
-                    Debug.Print(obj.ToString());
+                    Debug.Print(objectType.ToString());
                     Debug.Print("Anzahl: " + count.ToString());
                 }
             }
@@ -85,18 +78,18 @@ namespace SeltaDex
 
 
                 teklaExcelSheet excelSheet = new teklaExcelSheet();
-                string commonFileName = System.Environment.ExpandEnvironmentVariables("%Appdata%");
+                string exportFolder = System.Environment.ExpandEnvironmentVariables("%Appdata%");
                 
-                commonFileName += "\\SeltatorTeklaExport";
+                exportFolder += "\\SeltatorTeklaExport";
 
-                if (!Directory.Exists(commonFileName))
+                if (!Directory.Exists(exportFolder))
                 {
-                    Directory.CreateDirectory(commonFileName);
+                    Directory.CreateDirectory(exportFolder);
                 }
                 // The model name is used as the file name without an extension, and fillSheet and
                 // the upload add ".xls". Each run overwrites the previous export of the same
                 // model.
-                string filePath = commonFileName + "\\" + TeklaModel.GetInfo().ModelName;
+                string filePath = exportFolder + "\\" + TeklaModel.GetInfo().ModelName;
                 string check = excelSheet.fillSheet(filePath, teklaMaterialList);
 
                 if (check == "success")
@@ -176,7 +169,7 @@ namespace SeltaDex
             double thickness = 0;
             string thicknessStr = "";
             string uuid = "";
-            int countPhase = 0;
+            int phaseNumber = 0;
             string elemnentPhaseName = "";
             string elemnentPhaseComment = "";
             string parentUUID = "";
@@ -207,9 +200,9 @@ namespace SeltaDex
                 // Converts mm³ to m³. For example, 2,500,000,000 mm³ becomes 2.5 m³.
                 volume = volume / 1000000000;
                 part.GetReportProperty("GUID", ref uuid);
-                Tekla.Structures.Model.Phase phase = new Tekla.Structures.Model.Phase();
+                Tekla.Structures.Model.Phase phase;
                 part.GetPhase(out phase);
-                countPhase = phase.PhaseNumber;
+                phaseNumber = phase.PhaseNumber;
                 elemnentPhaseName = phase.PhaseName;
                 elemnentPhaseComment = phase.PhaseComment;
 
@@ -234,7 +227,7 @@ namespace SeltaDex
                         // text throws, which aborts the run.
                         r = double.Parse(rebarSize, CultureInfo.InvariantCulture) / 2;
                     }
-                    volume = pi * r * r * length / 1000000000;
+                    volume = Math.PI * r * r * length / 1000000000;
                     elementName = singleRebar.Name;
                     ModelObject parent = singleRebar.Father;
                     if (parent != null)
@@ -255,7 +248,7 @@ namespace SeltaDex
                     {
                         r = double.Parse(rebarSize, CultureInfo.InvariantCulture) / 2;
                     }
-                    volume = pi * r * r * length / 1000000000;
+                    volume = Math.PI * r * r * length / 1000000000;
                     elementName = rebarGroup.Name;
                     number = rebarGroup.GetNumberOfRebars();
                     // A count of 0 leaves the single-bar volume rather than zeroing it. With 12
@@ -283,7 +276,7 @@ namespace SeltaDex
                     {
                         r = double.Parse(rebarSize, CultureInfo.InvariantCulture) / 2;
                     }
-                    volume = pi * r * r * length / 1000000000;
+                    volume = Math.PI * r * r * length / 1000000000;
                     elementName = curvedRebarGroup.Name;
                     number = curvedRebarGroup.GetNumberOfRebars();
                     if (number != 0)
@@ -308,7 +301,7 @@ namespace SeltaDex
                     {
                         r = double.Parse(rebarSize, CultureInfo.InvariantCulture) / 2;
                     }
-                    volume = pi * r * r * length / 1000000000;
+                    volume = Math.PI * r * r * length / 1000000000;
                     elementName = circleRebarGroup.Name;
                     number = circleRebarGroup.GetNumberOfRebars();
                     if (number != 0)
@@ -399,7 +392,7 @@ namespace SeltaDex
                     info.ParentUUID = uuid;
                 }
 
-                info.PhaseNumber = countPhase;
+                info.PhaseNumber = phaseNumber;
                 info.PhaseName = elemnentPhaseName;
                 info.PhaseComment = elemnentPhaseComment;
                 info.ID = part.Identifier.ID;
@@ -451,9 +444,8 @@ namespace SeltaDex
             {
                 if (rebar != null)
                 {
-                    SingleRebar rebar1 = rebar;
-                    rebarList.Add(rebar1);
-                    string dia = rebar1.Size;
+                    rebarList.Add(rebar);
+                    string dia = rebar.Size;
                     double r = 0;
                     if (dia != "")
                     {
@@ -461,7 +453,7 @@ namespace SeltaDex
                     }
 
                     rebar.GetReportProperty("LENGTH", ref length);
-                    sumNetVolume = sumNetVolume + pi * r * r * length;
+                    sumNetVolume = sumNetVolume + Math.PI * r * r * length;
                     number++;
                 }
             }

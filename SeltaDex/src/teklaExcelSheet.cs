@@ -38,103 +38,102 @@ namespace SeltaDex
 
 
 
-                    string sameClassName = ""; string previousClassName = "";
-                    int t = 0;
+                    string mergeKey = ""; string previousMergeKey = "";
+                    int rowIndex = 0;
 
 
-                    // Row 0 is the header; data rows start at 1 and t is always the next free row.
-                    IRow row1 = sh.CreateRow(t);
+                    // Row 0 is the header; data rows start at 1 and rowIndex is always the next free row.
+                    IRow headerRow = sh.CreateRow(rowIndex);
 
                     //cells creation number is 12, we can add more in future
                     for (int j = 0; j < cellCount; j++)
                     {
-                        row1.CreateCell(j);
+                        headerRow.CreateCell(j);
 
                     }
 
-                    sh.GetRow(t).GetCell(0).SetCellValue("CLASS");
-                    sh.GetRow(t).GetCell(1).SetCellValue("Element Uuid");
-                    sh.GetRow(t).GetCell(2).SetCellValue("IFCMATERIAL");
-                    sh.GetRow(t).GetCell(3).SetCellValue("QUANTITY");
-                    sh.GetRow(t).GetCell(4).SetCellValue("QTY_TYPE");
-                    sh.GetRow(t).GetCell(5).SetCellValue("Phasename");
-                    sh.GetRow(t).GetCell(6).SetCellValue("Comment");
-                    sh.GetRow(t).GetCell(7).SetCellValue("Category");
-                    sh.GetRow(t).GetCell(8).SetCellValue("Width");
-                    sh.GetRow(t).GetCell(9).SetCellValue("Height");
-                    sh.GetRow(t).GetCell(10).SetCellValue("Length");
-                    sh.GetRow(t).GetCell(11).SetCellValue("Thickness");
-                    t++;
+                    sh.GetRow(rowIndex).GetCell(0).SetCellValue("CLASS");
+                    sh.GetRow(rowIndex).GetCell(1).SetCellValue("Element Uuid");
+                    sh.GetRow(rowIndex).GetCell(2).SetCellValue("IFCMATERIAL");
+                    sh.GetRow(rowIndex).GetCell(3).SetCellValue("QUANTITY");
+                    sh.GetRow(rowIndex).GetCell(4).SetCellValue("QTY_TYPE");
+                    sh.GetRow(rowIndex).GetCell(5).SetCellValue("Phasename");
+                    sh.GetRow(rowIndex).GetCell(6).SetCellValue("Comment");
+                    sh.GetRow(rowIndex).GetCell(7).SetCellValue("Category");
+                    sh.GetRow(rowIndex).GetCell(8).SetCellValue("Width");
+                    sh.GetRow(rowIndex).GetCell(9).SetCellValue("Height");
+                    sh.GetRow(rowIndex).GetCell(10).SetCellValue("Length");
+                    sh.GetRow(rowIndex).GetCell(11).SetCellValue("Thickness");
+                    rowIndex++;
 
 
 
                     //sorting the material list according to ParentUUID, Relation, Category, Material and Uuid
-                    List<teklaMaterialExportInfo> sortedMaterialList = new List<teklaMaterialExportInfo>();
                     // The sort key is one concatenated string, so field boundaries are not kept;
                     // merging below still needs equal ParentUUID, category and material to land
                     // next to each other, which only holds while they stay adjacent in this key.
-                    sortedMaterialList = teklaMaterialList.OrderBy(x => x.ParentUUID + x.relation + x.category + x.material + x.Uuid).ToList();
+                    List<teklaMaterialExportInfo> sortedMaterialList = teklaMaterialList.OrderBy(x => x.ParentUUID + x.relation + x.category + x.material + x.Uuid).ToList();
 
                     teklaMaterialExportInfo combinerInfo = null;
-                    foreach (teklaMaterialExportInfo i in sortedMaterialList)
+                    foreach (teklaMaterialExportInfo item in sortedMaterialList)
                     {
                         //We don't need to combine the row element if it's a 0. Previous row has to be written as is.
                         //rows with relation 0 like Concrete-beam or Finish are just writen without combining.
-                        if (i.relation == "0")
+                        if (item.relation == "0")
                         {
                             // A pending merged row is flushed first so rows keep sorted order and
                             // the group is not broken across a standalone item.
                             if (combinerInfo != null)
                             {
-                                WriteToExcel(combinerInfo, t);
-                                t++;
+                                WriteToExcel(combinerInfo, rowIndex);
+                                rowIndex++;
                                 combinerInfo = null;
                             }
-                            WriteToExcel(i, t);
-                            t++;
+                            WriteToExcel(item, rowIndex);
+                            rowIndex++;
                         }
                         else
                         {
                             //for rows with relation not Equal to 0, that is Profiles and Plate,
                             //The given conditions are to combine the rows with the same Material and Category with numbers as volumes.
                             //This also applies to plates for linen, mineral and other unspecified wools
-                            sameClassName = i.ParentUUID + i.category + i.material;
+                            mergeKey = item.ParentUUID + item.category + item.material;
                             if (combinerInfo == null)
                             {
                                 // Starts at 1 and is incremented after the sums, so it reaches 2
                                 // once the first item is added.
                                 combinedRowCount = 1;
                                 combinerInfo = new teklaMaterialExportInfo();
-                                combinerInfo.elementName = i.elementName;
-                                combinerInfo.ParentUUID = i.ParentUUID;
-                                combinerInfo.material = i.material;
-                                combinerInfo.unit = i.unit;
-                                combinerInfo.PhaseName = i.PhaseName;
-                                combinerInfo.Comment = i.Comment;
-                                combinerInfo.Uuid = i.Uuid;
-                                combinerInfo.category = i.category;
+                                combinerInfo.elementName = item.elementName;
+                                combinerInfo.ParentUUID = item.ParentUUID;
+                                combinerInfo.material = item.material;
+                                combinerInfo.unit = item.unit;
+                                combinerInfo.PhaseName = item.PhaseName;
+                                combinerInfo.Comment = item.Comment;
+                                combinerInfo.Uuid = item.Uuid;
+                                combinerInfo.category = item.category;
                             }
                             else
                             {
                                 // The merge key leaves out relation, so two non-zero relations
                                 // with the same parent, category and material merge into one row.
-                                previousClassName = combinerInfo.ParentUUID + combinerInfo.category + combinerInfo.material;
+                                previousMergeKey = combinerInfo.ParentUUID + combinerInfo.category + combinerInfo.material;
 
-                                if (sameClassName != previousClassName)
+                                if (mergeKey != previousMergeKey)
                                 {
 
-                                    WriteToExcel(combinerInfo, t);
-                                    t++;
+                                    WriteToExcel(combinerInfo, rowIndex);
+                                    rowIndex++;
                                     combinedRowCount = 1;
                                     combinerInfo = new teklaMaterialExportInfo();
-                                    combinerInfo.elementName = i.elementName;
-                                    combinerInfo.ParentUUID = i.ParentUUID;
-                                    combinerInfo.material = i.material;
-                                    combinerInfo.unit = i.unit;
-                                    combinerInfo.PhaseName = i.PhaseName;
-                                    combinerInfo.Comment = i.Comment;
-                                    combinerInfo.Uuid = i.Uuid;
-                                    combinerInfo.category = i.category;
+                                    combinerInfo.elementName = item.elementName;
+                                    combinerInfo.ParentUUID = item.ParentUUID;
+                                    combinerInfo.material = item.material;
+                                    combinerInfo.unit = item.unit;
+                                    combinerInfo.PhaseName = item.PhaseName;
+                                    combinerInfo.Comment = item.Comment;
+                                    combinerInfo.Uuid = item.Uuid;
+                                    combinerInfo.category = item.category;
                                 }
                                 else
                                 {
@@ -148,12 +147,12 @@ namespace SeltaDex
                             }
                             // Width, height, length and thickness are summed like volume, so two
                             // 100 mm plates merge into a row with width 200.
-                            combinerInfo.Volume += i.Volume;
-                            combinerInfo.Width += i.Width;
-                            combinerInfo.Height += i.Height;
-                            combinerInfo.Length += i.Length;
-                            combinerInfo.Thickness += i.Thickness;
-                            combinerInfo.thicknessStr += i.thicknessStr;
+                            combinerInfo.Volume += item.Volume;
+                            combinerInfo.Width += item.Width;
+                            combinerInfo.Height += item.Height;
+                            combinerInfo.Length += item.Length;
+                            combinerInfo.Thickness += item.Thickness;
+                            combinerInfo.thicknessStr += item.thicknessStr;
                             combinedRowCount++;
                         }
                     }
@@ -161,7 +160,7 @@ namespace SeltaDex
                     // row would be lost.
                     if (combinerInfo != null)
                     {
-                        WriteToExcel(combinerInfo, t);
+                        WriteToExcel(combinerInfo, rowIndex);
 
                     }
 
@@ -188,10 +187,10 @@ namespace SeltaDex
         /// </summary>
         public void WriteToExcel(teklaMaterialExportInfo info, int n)
         {
-            IRow row1 = sh.CreateRow(n);
+            IRow row = sh.CreateRow(n);
             for (int j = 0; j < cellCount; j++)
             {
-                row1.CreateCell(j);
+                row.CreateCell(j);
             }
 
             sh.GetRow(n).GetCell(0).SetCellValue(info.elementName);
