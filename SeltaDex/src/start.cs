@@ -155,7 +155,7 @@ namespace SeltaDex
         /// Builds one row per object. Volume is in m³ by default, in KG for meshes and in M2 for
         /// surface treatments. Each category block below overrides the generic values read first.
         /// </summary>
-        public void getMaterialInfoNew(ModelObject part, string cat)
+        public void getMaterialInfoNew(ModelObject modelObject, string cat)
         {
             string comment = "";
             double width = 0;
@@ -182,33 +182,33 @@ namespace SeltaDex
 
             Debug.Print(cat);
             teklaMaterialExportInfo info = new teklaMaterialExportInfo();
-            if (part != null)
+            if (modelObject != null)
             {
 
 
                 //分解 材料信息
-                part.GetReportProperty("comment", ref comment);
+                modelObject.GetReportProperty("comment", ref comment);
                 // GetReportProperty leaves the ref value untouched when a property does not exist,
                 // so missing properties stay 0 or "".
-                part.GetReportProperty("WIDTH", ref width);
-                part.GetReportProperty("THICKNESS", ref thickness);
-                part.GetReportProperty("HEIGHT", ref height);
-                part.GetReportProperty("LENGTH", ref length);
-                part.GetReportProperty("WEIGHT", ref weight);
-                part.GetReportProperty("VOLUME_NET", ref volume);
+                modelObject.GetReportProperty("WIDTH", ref width);
+                modelObject.GetReportProperty("THICKNESS", ref thickness);
+                modelObject.GetReportProperty("HEIGHT", ref height);
+                modelObject.GetReportProperty("LENGTH", ref length);
+                modelObject.GetReportProperty("WEIGHT", ref weight);
+                modelObject.GetReportProperty("VOLUME_NET", ref volume);
 
                 // Converts mm³ to m³. For example, 2,500,000,000 mm³ becomes 2.5 m³.
                 volume = volume / 1000000000;
-                part.GetReportProperty("GUID", ref uuid);
+                modelObject.GetReportProperty("GUID", ref uuid);
                 Tekla.Structures.Model.Phase phase;
-                part.GetPhase(out phase);
+                modelObject.GetPhase(out phase);
                 phaseNumber = phase.PhaseNumber;
                 elemnentPhaseName = phase.PhaseName;
                 elemnentPhaseComment = phase.PhaseComment;
 
                 if (cat == "BREP")
                 {
-                    var brep = (Tekla.Structures.Model.Brep)part;
+                    var brep = (Tekla.Structures.Model.Brep)modelObject;
                     // BREP replaces the net volume with the VOLUME property, converted from mm³ to
                     // m³ like the others.
                     brep.GetReportProperty("VOLUME", ref volume);
@@ -218,7 +218,7 @@ namespace SeltaDex
                 {
                     // CIRCLEREBAR objects are cast to SingleRebar here, so they must derive from
                     // SingleRebar or this cast throws.
-                    var singleRebar = (Tekla.Structures.Model.SingleRebar)part;
+                    var singleRebar = (Tekla.Structures.Model.SingleRebar)modelObject;
                     string rebarSize = singleRebar.Size;
                     double r = 0;
                     if (rebarSize != "")
@@ -240,7 +240,7 @@ namespace SeltaDex
 
                 if (cat == "REBARGROUP")
                 {
-                    var rebarGroup = (RebarGroup) part;
+                    var rebarGroup = (RebarGroup) modelObject;
                     string rebarSize = rebarGroup.Size;
                     double r = 0;
                     int number = 0;
@@ -268,7 +268,7 @@ namespace SeltaDex
 
                 if (cat == "CURVED_REBARGROUP")
                 {
-                    var curvedRebarGroup = (CurvedRebarGroup) part;
+                    var curvedRebarGroup = (CurvedRebarGroup) modelObject;
                     string rebarSize = curvedRebarGroup.Size;
                     double r = 0;
                     int number = 0;
@@ -293,7 +293,7 @@ namespace SeltaDex
 
                 if (cat == "CIRCLE_REBARGROUP")
                 {
-                    var circleRebarGroup = (CircleRebarGroup) part;
+                    var circleRebarGroup = (CircleRebarGroup) modelObject;
                     string rebarSize = circleRebarGroup.Size;
                     double r = 0;
                     int number = 0;
@@ -317,7 +317,7 @@ namespace SeltaDex
 
                 if (cat == "REBARMESH")
                 {
-                    var rebarMesh = (RebarMesh) part;
+                    var rebarMesh = (RebarMesh) modelObject;
                     elementName = rebarMesh.Name;
                     unit = "KG";
                     // For meshes, weight goes into the volume column and the unit is KG.
@@ -335,7 +335,7 @@ namespace SeltaDex
 
                 if (cat == "CONTOURPLATE")
                 {
-                    var contourPlate = (ContourPlate) part;
+                    var contourPlate = (ContourPlate) modelObject;
                     Debug.Print(contourPlate.Profile.ProfileString);
                     try
                     {
@@ -351,7 +351,7 @@ namespace SeltaDex
 
                 if (cat == "SURFACE_TREATMENT")
                 {
-                    var surface = (SurfaceTreatment) part;
+                    var surface = (SurfaceTreatment) modelObject;
                     materialString = surface.Material.MaterialString;
                     elementName = surface.Name;
                     partClass = surface.Class;
@@ -379,7 +379,7 @@ namespace SeltaDex
                 info.Thickness = thickness;
                 info.thicknessStr = thicknessStr;
                 info.unit = unit;
-                part.GetReportProperty("PROFILESTRING", ref profile);
+                modelObject.GetReportProperty("PROFILESTRING", ref profile);
                 info.Profile = profile;
                 info.Uuid = uuid;
                 // Objects without a parent point to their own GUID, so every row has a ParentUUID.
@@ -395,19 +395,19 @@ namespace SeltaDex
                 info.PhaseNumber = phaseNumber;
                 info.PhaseName = elemnentPhaseName;
                 info.PhaseComment = elemnentPhaseComment;
-                info.ID = part.Identifier.ID;
+                info.ID = modelObject.Identifier.ID;
                 info.category = cat;
                 // Part fields overwrite the rebar and mesh names set above whenever the object is
                 // a Part. Surface treatments keep their own material and class.
                 if (cat != "SURFACE_TREATMENT")
                 {
-                    var part1 = part as Part;
-                    if (part1 != null)
+                    var part = modelObject as Part;
+                    if (part != null)
                     {
-                        materialString = part1.Material.MaterialString;
-                        elementName = part1.Name;
-                        partStarNumber = part1.PartNumber.StartNumber.ToString();
-                        partClass=part1.Class;
+                        materialString = part.Material.MaterialString;
+                        elementName = part.Name;
+                        partStarNumber = part.PartNumber.StartNumber.ToString();
+                        partClass=part.Class;
                     }
                 }
                 info.material = materialString;
